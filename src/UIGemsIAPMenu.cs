@@ -1,0 +1,9 @@
+using UnityEngine;
+using RalraTo;
+
+public class UIGemsIAPMenu : MonoBehaviour {
+
+	public void CloseMenu()
+	{
+	}
+}
