@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Tags;
+using static Tags;
 using System;
 using System.Xml;
 using Vectrosity;

@@ -110,7 +110,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
         {
             // The BSON writer writes straight to the file stream; the StreamWriter only owns and
             // closes that stream.
-            using (BsonWriter bw = new BsonWriter(sw.BaseStream))
+            using (BsonWriter bw = new BsonWriter(sw.BaseStream) { CloseOutput = false })
             {
                 JsonSerializer serializer = new JsonSerializer();
                 serializer.Serialize(bw, s);
@@ -138,7 +138,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
                 try
                 {
                     // Create BJsonReader to Convert BSON to Object Type.
-                    using (BsonReader reader = new BsonReader(sr.BaseStream))
+                    using (BsonReader reader = new BsonReader(sr.BaseStream) { CloseInput = false })
                     {
                         JsonSerializer serializer = new JsonSerializer();
                         var sdata = serializer.Deserialize<SaveData>(reader);

@@ -2,7 +2,8 @@ using UnityEngine;
 
 public enum PickupType
 {
-	TypeA
+	TypeA,
+	Gem = TypeA
 }
 
 public enum PickupAmount

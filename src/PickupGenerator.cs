@@ -111,7 +111,7 @@ public class PickupGenerator : MonoBehaviour {
 		GameObject returnObj = null;
 
 		switch (type) {
-		case PickupType.TypeA: returnObj = ObjectPool.Instance.GetItemFromPool (Tags.GameTags.Pickup, "DiamondPickup"); break;
+		case PickupType.Gem: returnObj = ObjectPool.Instance.GetItemFromPool (Tags.GameTags.Pickup, "DiamondPickup"); break;
 		}
 
 		return returnObj;

@@ -173,7 +173,7 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 
 	void CamShake()
 	{
-		Camera.main.GetComponent<CameraShake>().ShakeCam();
+		Camera.main.GetComponent<CameraShake>().ShakeCam(0.5f);
 	}
 
 	void Die()

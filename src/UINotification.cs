@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Tags;
+using static Tags;
 
 /// <summary>
 /// Pooled notification that returns itself to the pool after a lifetime, 2.5 seconds by default.

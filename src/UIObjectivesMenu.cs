@@ -1,4 +1,4 @@
-using Tags;
+using static Tags;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Tags;
+using static Tags;
 using UnityEngine;
 
 /// <summary>

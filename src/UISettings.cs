@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tags;
+using static Tags;
 using UnityEngine.Audio;
 
 /// <summary>

@@ -1,0 +1,6 @@
+public enum VELTEREL_DR_ObjectiveStatus
+{
+    InProgress,
+    Completed,
+    Claimed,
+}
