@@ -372,13 +372,16 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 
 		if (playListSource != null) 
 		{
+            // The fading source is held here, since a second stop started during this fade clears
+            // the field first.
+            AudioSource s = playListSource;
             LeanTween.value(gameObject, val =>
             {
-                playListSource.volume = val;
-            }, playListSource.volume, 0f, fadeOutDuration).setOnComplete(() =>
+                s.volume = val;
+            }, s.volume, 0f, fadeOutDuration).setOnComplete(() =>
             {
-                playListSource.Stop();
-                ReturnSourceToPool(playListSource);
+                s.Stop();
+                ReturnSourceToPool(s);
                 playListSource = null;
                 callback();
             });

@@ -244,6 +244,7 @@ public bool isTempTutorialLoad=false; //This means we're loading a level to show
 			// Picks the next theme on every main-level load, which advances the access index by
 			// one.
 			ChangeEnvMatColors();
+			VELTEREL_WB_Singleton<AudioManager>.Instance.PlayPlayList(bgMusic);
 			VELTEREL_WB_Singleton<EnvironmentGenerator>.Instance.InitializeDefaultBlock();
 			// The default block must exist first, because SpawnPlayer places the player on it.
 			SpawnPlayer();

@@ -5,5 +5,6 @@ public class UIGemsIAPMenu : MonoBehaviour {
 
 	public void CloseMenu()
 	{
+		VELTEREL_WB_Singleton<ObjectPool>.Instance.ReturnItemToPool(gameObject);
 	}
 }

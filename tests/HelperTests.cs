@@ -1,6 +1,7 @@
 using UnityEngine;
 using Xunit;
 
+[Collection("InProcess")]
 public class HelperTests
 {
     [Fact]
