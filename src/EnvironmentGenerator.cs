@@ -808,7 +808,8 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 
     void SetGameSpeedBasedOnTime()
     {
-        if (isBoostMode) { gameSpeed = boostModeSpeedMult * boostExtraMult; return; }    
+        // While the boost ends, the ramp-down tween sets the speed.
+        if (isBoostMode) { if (!isBoostModeEnding) gameSpeed = boostModeSpeedMult * boostExtraMult; return; }
         // Speed rises linearly from 1 at 0 s to 2.5 at 75 s and is then clamped. Resetting
         // timeElapsedSinceSessionStart restarts this ramp from 1.
         float gSpeed = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(timeElapsedSinceSessionStart, 0f, 1f, 75f, maxGameSpeed);

@@ -660,7 +660,7 @@ public bool isTempTutorialLoad=false; //This means we're loading a level to show
 		PickupWordsData pwd=VELTEREL_WB_Singleton<GameDataManager>.Instance.GetPickupWordsData();
 		// The next letter is the one after the last picked index. For example, with the word
 		// "PATH" and last index 1, it returns 'T'.
-		return PickupWordsList[pwd.currentWordIndex][pwd.lastPickedLetterIndex+1];
+		return GetCurrentPickupWord()[pwd.lastPickedLetterIndex+1];
 	}
 
 	/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 
@@ -76,7 +77,7 @@ public sealed class Host
     /// </summary>
     public string[] Shows
     {
-        get { return Out.Split("\nscore ").Select(s => s.Trim()).Where(s => s.Length > 0).ToArray(); }
+        get { return Regex.Split(Out, @"(?<=\nscore -?\d+\n)").Where(s => s.Contains("\nscore ")).ToArray(); }
     }
 
     public string LastShow
