@@ -334,7 +334,8 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
     }
 
     /// <summary>
-    /// Virtual items start empty; entries only exist once added.
+    /// The remove-ads item is the only virtual item, starting at 0; clearing first keeps this from
+    /// adding a duplicate on repeated calls.
     /// </summary>
     void InitVirtualItemsDetails()
     {
@@ -343,6 +344,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
             virtualItemsDataList = new List<VirtualItemsData>();
         }
         virtualItemsDataList.Clear();
+        AddNewVirtualItemEntry(VirtualAssets.REMOVE_ADS_PRODUCT_ID, 0);
     }
 
     private void AddNewVirtualItemEntry(string id, int balance)
