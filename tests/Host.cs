@@ -34,7 +34,7 @@ public sealed class Host
         get { return Path.Combine(DataPath, "PlayerPrefs.txt"); }
     }
 
-    public Host Run(string hook, params string[] commands)
+    public Host Run(string hook, string[] commands)
     {
         ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
         {
@@ -67,7 +67,7 @@ public sealed class Host
         return this;
     }
 
-    public Host Run(params string[] commands)
+    public Host Run(string[] commands)
     {
         return Run(null, commands);
     }

@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class RunTests
+{
+    static readonly string[] Start = { "wait 3", "click UI_MainMenu PlayGame" };
+
+    /// <summary>
+    /// Each `show` with its gems and score lines (Host.Shows cuts after "score ", so its last
+    /// element is the last score, not the last show).
+    /// </summary>
+    static string[] Views(Host host)
+    {
+        return Regex.Split(host.Out, @"(?<=\nscore -?\d+\n)").Where(v => v.Contains("\ngems ")).ToArray();
+    }
+
+    static float[] Probe(Host host, string what)
+    {
+        return Regex.Matches(host.Out, "probe " + what + " (\\S+)").Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+    }
+
+    [Fact]
+    public void StartShowsMainMenuAndWritesSaveFiles()
+    {
+        Host host = new Host().Run(new[] { "wait 3", "show" });
+        string menu = Views(host).Single();
+        Assert.Contains("UI_MainMenu", menu);
+        Assert.Contains("Amount: 0", menu);
+        Assert.Contains("RemoveAdsObj", menu);
+        Assert.Contains("gems 0", menu);
+        Assert.True(File.Exists(host.SavePath));
+        Assert.True(File.Exists(host.PrefsPath));
+    }
+
+    [Fact]
+    public void TutorialRunsDemoBlocksThenClosingSavesItAndTheMenuReplaysIt()
+    {
+        Host host = new Host().Run("runprobe,taps=PP", Start.Concat(new[] { "wait 3", "show", "wait 3", "click UI_Tutorial CloseMenu", "wait 15", "show",
+            "click UI_GameOver RestartGame", "wait 3", "click UI_MainMenu LoadTutorialLevel", "wait 5", "show" }).ToArray());
+        string[] views = Views(host);
+        Assert.Contains("UI_Tutorial", views[0]);
+        Assert.EndsWith("score 0\n", views[0]);
+        Assert.InRange(Probe(host, "demo").Single(), 2, 6);
+        Assert.Contains("TutorialFinished\t1", File.ReadAllText(host.PrefsPath));
+        Assert.Equal(new float[] { 2, 5 }, Probe(host, "score"));
+        Assert.Contains("ScoreStatus: NEW RECORD", views[1]);
+        Assert.Contains("UI_Tutorial", views[2]);
+        Assert.Contains("UI_MainGame", views[2]);
+    }
+
+    [Fact]
+    public void TapsStopBlocksAndPerfectStopsShowTheCombo()
+    {
+        Host host = Host.WithTutorialDone().Run("taps=NP", Start.Concat(Host.Repeat(24, "wait 0.5", "show")).ToArray());
+        string[] views = Views(host);
+        int plain = Array.FindIndex(views, v => v.Contains("ScoreText: 1\n"));
+        int perfect = Array.FindIndex(views, v => v.Contains("ScoreText: 3\n"));
+        Assert.InRange(plain, 0, perfect - 1);
+        Assert.DoesNotContain(views.Take(perfect), v => v.Contains("NICE!"));
+        Assert.Contains("NICE! +1", views[perfect]);
+        Assert.Contains("CurrScoreText: 3", views.Last());
+    }
+
+    /// <summary>
+    /// Two runs that end by falling: each ends once, the best is kept, restart and the back key
+    /// both bring back a clean main menu.
+    /// </summary>
+    [Fact]
+    public void GameOverShowsTheScoreOnceAndRestartReloadsTheMenu()
+    {
+        string[] run = { "click UI_MainMenu PlayGame", "wait 15", "show", "wait 5" };
+        Host host = Host.WithTutorialDone().Run("runprobe,taps=NP", new[] { "wait 3" }.Concat(run).Concat(new[] { "click UI_GameOver RestartGame", "wait 3", "show" })
+            .Concat(run).Concat(new[] { "key escape", "wait 3", "show" }).ToArray());
+        string[] views = Views(host);
+        Assert.Equal(4, views.Length);
+        foreach (string line in new[] { "ScoreStatus: NEW RECORD", "CurrScoreText: 3", "BestScoreText: 3" })
+        {
+            Assert.Contains(line, views[0]);
+            Assert.Contains(line.Replace("NEW RECORD", "YOU SCORED"), views[2]);
+        }
+        Assert.Single(Regex.Matches(views[0], "UI_GameOver"));
+        foreach (string menu in new[] { views[1], views[3] })
+        {
+            Assert.StartsWith("UI_MainMenu", menu);
+            Assert.EndsWith("score 0\n", menu);
+            Assert.DoesNotContain("UI_GameOver", menu);
+            Assert.DoesNotContain("UI_MainGame", menu);
+        }
+        Assert.Equal(2, Regex.Matches(host.Out, "probe end").Count);
+        Assert.Equal(2, Regex.Matches(host.Err, "score 3 reported").Count);
+        SaveData save = host.ReadSave();
+        Assert.Equal(3, save.Highscore);
+        Assert.Equal(2, save.GameStats["STAT_PLAY_COUNT"].Count);
+    }
+
+    [Fact]
+    public void PauseStopsTimeAndResumeCountsDown()
+    {
+        Host host = Host.WithTutorialDone().Run(Start.Concat(new[] { "wait 1", "focus off", "wait 20", "focus on", "wait 0.5", "show",
+            "click UI_ResumeGame ResumeGame", "wait 0.5", "show", "wait 1", "show", "wait 1", "show", "wait 3", "show", "wait 15", "show" }).ToArray());
+        string[] views = Views(host);
+        Assert.Contains("UI_MainGame", views[0]);
+        Assert.Contains("ResumeButtonObj", views[0]);
+        Assert.DoesNotContain("CountDownObj", views[0]);
+        Assert.Contains("CountdownText: 3\n", views[1]);
+        Assert.Contains("CountdownText: 2\n", views[2]);
+        Assert.Contains("CountdownText: 1\n", views[3]);
+        Assert.DoesNotContain("UI_ResumeGame", views[4]);
+        Assert.Contains("UI_MainGame", views[4]);
+        Assert.Contains("UI_GameOver", views[5]);
+    }
+
+    [Fact]
+    public void BackKeyOnTheMainMenuStampsSavesAndQuits()
+    {
+        Host host = new Host().Run(new[] { "wait 3", "key escape", "wait 1", "show" });
+        Assert.Empty(Views(host));
+        Assert.True(host.ReadSave().gameUpgradesData.LastOfflineStamp.Year > 2000);
+    }
+
+    /// <summary>
+    /// Stops within 0.1 of the line are perfect; the combo bonus caps at 5 and a miss resets it;
+    /// the speed climbs from 1 to 2.5 over 75 s of play and stays there.
+    /// </summary>
+    [Fact]
+    public void PerfectWindowComboCapAndSpeedRamp()
+    {
+        string marks = "runat=0.05;0.15;0;0;0;0;0;0;0.2;0;" + string.Join(";", Enumerable.Repeat("0", 150));
+        Host host = Host.WithTutorialDone().Run("runprobe," + marks, Start.Concat(new[] { "wait 95" }).ToArray());
+        float[] scores = Probe(host, "score").Prepend(0).ToArray();
+        Assert.Equal(new float[] { 2, 1, 2, 3, 4, 5, 6, 6, 1, 2 }, scores.Zip(scores.Skip(1), (a, b) => b - a).Take(10));
+        float[] speeds = Probe(host, "speed");
+        Assert.True(speeds.Length >= 19, host.Out);
+        for (int i = 0; i < 19; i++)
+        {
+            Assert.Equal(Math.Min(2.5f, 1 + i * 0.1f), speeds[i], 0.01f);
+        }
+    }
+}
+
+/// <summary>
+/// Hook word "runprobe": prints each score, the end of each run, the demo taps of a closed
+/// tutorial and the speed every 5 s of play; "runat=m1;m2;..." taps block n+1 when it is about m_n
+/// from the line.
+/// </summary>
+internal class RunProbe : MonoBehaviour
+{
+    static float[] marks = new float[0];
+    float played, nextReport, lastX;
+    int blocks;
+    bool tapped;
+    GameObject block;
+
+    static void OnHostStart(string[] words)
+    {
+        if (!words.Contains("runprobe"))
+        {
+            return;
+        }
+        string at = words.FirstOrDefault(w => w.StartsWith("runat="));
+        if (at != null)
+        {
+            marks = at.Substring(6).Split(';').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+        }
+        ScoringSystem.onScoreUpdated += () => Console.WriteLine("probe score " + ScoringSystem.Instance.SessionScore);
+        GameManager.onGameEnd += () => Console.WriteLine("probe end 0");
+        UITutorial.onTutorialStatus += on =>
+        {
+            if (on)
+            {
+                return;
+            }
+            Animator finger = UnityHost.SceneObjects.Select(g => g.GetComponent<UITutorial>()).First(t => t != null).fingerAnim;
+            var calls = (List<string>)typeof(Animator).GetField("calls", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(finger);
+            Console.WriteLine("probe demo " + calls.Count(c => c == "SetTrigger Tap"));
+        };
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name == GameLevels.MainLevel.ToString())
+            {
+                new GameObject("RunProbe").AddComponent<RunProbe>();
+            }
+        };
+    }
+
+    void Update()
+    {
+        if (!GameManager.Instance.isGameInProgress)
+        {
+            return;
+        }
+        if (played >= nextReport)
+        {
+            Console.WriteLine("probe speed " + EnvironmentGenerator.Instance.gameSpeed.ToString(CultureInfo.InvariantCulture));
+            nextReport += 5f;
+        }
+        played += Time.deltaTime;
+        GameObject last = EnvironmentGenerator.Instance.lastSpawnedBlock;
+        if (last == null)
+        {
+            return;
+        }
+        float x = last.transform.position.x, step = x - lastX;
+        lastX = x;
+        if (last != block)
+        {
+            block = last;
+            blocks++;
+            tapped = false;
+        }
+        else if (!tapped && blocks >= 2 && blocks - 2 < marks.Length && step != 0 && Mathf.Abs(Mathf.Abs(x + step) - marks[blocks - 2]) <= Mathf.Abs(step) / 2)
+        {
+            tapped = true;
+            UnityHost.Tap();
+        }
+    }
+}
