@@ -216,18 +216,6 @@ public static class LeanTween
         }
     }
 
-    /// <summary>
-    /// Drops every tween without completing it (for a fresh start between runs).
-    /// </summary>
-    internal static void Reset()
-    {
-        foreach (LTDescr d in tweens)
-        {
-            d.removed = true;
-        }
-        tweens.Clear();
-    }
-
     internal static void Remove(LTDescr d)
     {
         if (!d.removed)

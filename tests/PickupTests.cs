@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class PickupTests
@@ -32,12 +31,6 @@ public class PickupTests
         return int.Parse(Regex.Match(show, @"gems (\d+)").Groups[1].Value);
     }
 
-    /// <summary>The text of each `show` up to its score line (Host.Shows starts each with the previous score).</summary>
-    static string[] Shows(Host host)
-    {
-        return Regex.Matches(host.Out, @"[\s\S]*?\nscore -?\d+").Select(m => m.Value).ToArray();
-    }
-
     static string[] Watched(Host host, string what)
     {
         string prefix = "pickupwatch " + what + " ";
@@ -52,7 +45,7 @@ public class PickupTests
         Assert.Contains("SmallGems 1", pickups);
         Assert.Contains("BigGem 5", pickups);
         Assert.All(pickups, p => Assert.True(p == "SmallGems 1" || p == "BigGem 5", p));
-        int[] balances = Shows(host).Select(Gems).ToArray();
+        int[] balances = host.Shows.Select(Gems).ToArray();
         Assert.Equal(pickups.Sum(p => int.Parse(p.Split(' ')[1])), balances.Last());
         Assert.Equal(balances.OrderBy(b => b), balances);
         int[] saved = Watched(host, "saved").Single().Split(' ').Select(int.Parse).ToArray();
@@ -65,7 +58,7 @@ public class PickupTests
     {
         Host host = Prepared(null, true).Run("seed,pickupwatch,taps=PPPPP", Play.Concat(new[] { "wait 7", "show", "wait 2", "show", "wait 5.5", "show", "click UI_PickupWordProcessor CollectReward", "wait 1", "show", "wait 3", "show" }).ToArray());
         Assert.Equal(new[] { "P on block 3" }, Watched(host, "letter"));
-        string[] shows = Shows(host);
+        string[] shows = host.Shows;
         Assert.Contains("UI_PickupWordStatusDuringGame", shows[0]);
         Assert.Contains("WordText: <color=lime>P</color>ATH", shows[0]);
         Assert.DoesNotContain("UI_PickupWordStatusDuringGame", shows[1]);
@@ -86,7 +79,7 @@ public class PickupTests
         SaveData airplaneBarE = Host.SaveWithGems(0);
         airplaneBarE.pickupWordsData = new PickupWordsData { currentWordIndex = 15, lastPickedLetterIndex = 6 };
         Host host = Prepared(airplaneBarE, true).Run("seed,taps=PPPPP", Play.Concat(new[] { "wait 19", "show", "click UI_PickupWordProcessor CollectReward", "wait 1", "show", "wait 1", "show", "wait 8", "show" }).ToArray());
-        string[] shows = Shows(host);
+        string[] shows = host.Shows;
         Assert.Contains("WordText: <color=lime>AIRPLANE</color>", shows[0]);
         Assert.Contains("RewardAmtText: 80", shows[0]);
         Assert.Equal(Gems(shows[0]), Gems(shows[1]));
@@ -96,7 +89,7 @@ public class PickupTests
         Assert.Equal(16, host.ReadSave().pickupWordsData.currentWordIndex);
         File.AppendAllText(host.PrefsPath, "LastAlphabetBlkInterval\t30\n");
         host.Run("seed,taps=PPPPP", Play.Concat(new[] { "wait 7", "show" }).ToArray());
-        Assert.Contains("WordText: <color=lime>P</color>ATH", Shows(host).Last());
+        Assert.Contains("WordText: <color=lime>P</color>ATH", host.Shows.Last());
         PickupWordsData words = host.ReadSave().pickupWordsData;
         Assert.Equal((0, 0), (words.currentWordIndex, words.lastPickedLetterIndex));
     }
@@ -106,7 +99,7 @@ public class PickupTests
     public void BoostTakesTwentyGemsLandsTenBlocksThenSlowsDown()
     {
         Host host = Prepared(Host.SaveWithGems(20), false).Run("pickupwatch", Play.Concat(new[] { "wait 1", "click UI_MainGame BoostClick", "show", "wait 12", "show" }).ToArray());
-        string[] shows = Shows(host);
+        string[] shows = host.Shows;
         Assert.Matches("BoostStatusText: (WOOOOO!|AW YEAH!|SPEEEED!|POWERRR!)\n", shows[0]);
         Assert.Equal(0, Gems(shows[0]));
         Assert.Matches("CurrScoreText: 10\n", shows[1]);
@@ -115,9 +108,9 @@ public class PickupTests
         Assert.Equal(Gems(shows[1]), saved);
         Assert.InRange(saved, 1, 19);
         host.Run(new[] { "wait 3", "show", "click UI_MainMenu PlayGame", "wait 1", "click UI_MainGame BoostClick", "show" });
-        Assert.Contains("Amount: " + saved + "\n", Shows(host)[0]);
-        Assert.Contains("BoostStatusText: NOT ENOUGH GEMS!", Shows(host).Last());
-        Assert.Equal(saved, Gems(Shows(host).Last()));
+        Assert.Contains("Amount: " + saved + "\n", host.Shows[0]);
+        Assert.Contains("BoostStatusText: NOT ENOUGH GEMS!", host.Shows.Last());
+        Assert.Equal(saved, Gems(host.Shows.Last()));
     }
 
     [Fact]
@@ -126,7 +119,7 @@ public class PickupTests
         SaveData save = Host.SaveWithGems(20);
         save.gameUpgradesData = new GameUpgradesData { BoostLevel = 2 };
         Host host = Prepared(save, false).Run(Play.Concat(new[] { "wait 1", "click UI_MainGame BoostClick", "wait 14", "show" }).ToArray());
-        Assert.Matches("CurrScoreText: 20\n", Shows(host).Last());
+        Assert.Matches("CurrScoreText: 20\n", host.Shows.Last());
     }
 }
 
@@ -150,13 +143,7 @@ internal class PickupProbe : MonoBehaviour
         {
             return;
         }
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name == GameLevels.MainLevel.ToString())
-            {
-                new GameObject("PickupProbe").AddComponent<PickupProbe>();
-            }
-        };
+        StartupHook.AddOnMainLevel<PickupProbe>();
         Pickup.onPickup += (type, amount, obj) => Console.WriteLine("pickupwatch pickup " + obj.transform.parent.name + " " + amount);
         RalraTo.VirtualItem.onItemBalanceUpdated += (item, balance, added) =>
         {

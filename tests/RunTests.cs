@@ -6,21 +6,11 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class RunTests
 {
     static readonly string[] Start = { "wait 3", "click UI_MainMenu PlayGame" };
-
-    /// <summary>
-    /// Each `show` with its gems and score lines (Host.Shows cuts after "score ", so its last
-    /// element is the last score, not the last show).
-    /// </summary>
-    static string[] Views(Host host)
-    {
-        return Regex.Split(host.Out, @"(?<=\nscore -?\d+\n)").Where(v => v.Contains("\ngems ")).ToArray();
-    }
 
     static float[] Probe(Host host, string what)
     {
@@ -31,7 +21,7 @@ public class RunTests
     public void StartShowsMainMenuAndWritesSaveFiles()
     {
         Host host = new Host().Run(new[] { "wait 3", "show" });
-        string menu = Views(host).Single();
+        string menu = host.Shows.Single();
         Assert.Contains("UI_MainMenu", menu);
         Assert.Contains("Amount: 0", menu);
         Assert.Contains("RemoveAdsObj", menu);
@@ -45,7 +35,7 @@ public class RunTests
     {
         Host host = new Host().Run("runprobe,taps=PP", Start.Concat(new[] { "wait 3", "show", "wait 3", "click UI_Tutorial CloseMenu", "wait 15", "show",
             "click UI_GameOver RestartGame", "wait 3", "click UI_MainMenu LoadTutorialLevel", "wait 5", "show" }).ToArray());
-        string[] views = Views(host);
+        string[] views = host.Shows;
         Assert.Contains("UI_Tutorial", views[0]);
         Assert.EndsWith("score 0\n", views[0]);
         Assert.InRange(Probe(host, "demo").Single(), 2, 6);
@@ -60,7 +50,7 @@ public class RunTests
     public void TapsStopBlocksAndPerfectStopsShowTheCombo()
     {
         Host host = Host.WithTutorialDone().Run("taps=NP", Start.Concat(Host.Repeat(24, "wait 0.5", "show")).ToArray());
-        string[] views = Views(host);
+        string[] views = host.Shows;
         int plain = Array.FindIndex(views, v => v.Contains("ScoreText: 1\n"));
         int perfect = Array.FindIndex(views, v => v.Contains("ScoreText: 3\n"));
         Assert.InRange(plain, 0, perfect - 1);
@@ -79,7 +69,7 @@ public class RunTests
         string[] run = { "click UI_MainMenu PlayGame", "wait 15", "show", "wait 5" };
         Host host = Host.WithTutorialDone().Run("runprobe,taps=NP", new[] { "wait 3" }.Concat(run).Concat(new[] { "click UI_GameOver RestartGame", "wait 3", "show" })
             .Concat(run).Concat(new[] { "key escape", "wait 3", "show" }).ToArray());
-        string[] views = Views(host);
+        string[] views = host.Shows;
         Assert.Equal(4, views.Length);
         foreach (string line in new[] { "ScoreStatus: NEW RECORD", "CurrScoreText: 3", "BestScoreText: 3" })
         {
@@ -106,7 +96,7 @@ public class RunTests
     {
         Host host = Host.WithTutorialDone().Run(Start.Concat(new[] { "wait 1", "focus off", "wait 20", "focus on", "wait 0.5", "show",
             "click UI_ResumeGame ResumeGame", "wait 0.5", "show", "wait 1", "show", "wait 1", "show", "wait 3", "show", "wait 15", "show" }).ToArray());
-        string[] views = Views(host);
+        string[] views = host.Shows;
         Assert.Contains("UI_MainGame", views[0]);
         Assert.Contains("ResumeButtonObj", views[0]);
         Assert.DoesNotContain("CountDownObj", views[0]);
@@ -122,7 +112,7 @@ public class RunTests
     public void BackKeyOnTheMainMenuStampsSavesAndQuits()
     {
         Host host = new Host().Run(new[] { "wait 3", "key escape", "wait 1", "show" });
-        Assert.Empty(Views(host));
+        Assert.Empty(host.Shows);
         Assert.True(host.ReadSave().gameUpgradesData.LastOfflineStamp.Year > 2000);
     }
 
@@ -182,13 +172,7 @@ internal class RunProbe : MonoBehaviour
             var calls = (List<string>)typeof(Animator).GetField("calls", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(finger);
             Console.WriteLine("probe demo " + calls.Count(c => c == "SetTrigger Tap"));
         };
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name == GameLevels.MainLevel.ToString())
-            {
-                new GameObject("RunProbe").AddComponent<RunProbe>();
-            }
-        };
+        StartupHook.AddOnMainLevel<RunProbe>();
     }
 
     void Update()

@@ -25,6 +25,20 @@ internal class StartupHook
         }
     }
 
+    /// <summary>
+    /// Puts a T on an object of its own each time the main level loads.
+    /// </summary>
+    internal static void AddOnMainLevel<T>() where T : MonoBehaviour
+    {
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            if (scene.name == GameLevels.MainLevel.ToString())
+            {
+                new GameObject(typeof(T).Name).AddComponent<T>();
+            }
+        };
+    }
+
     static void OnHostStart(string[] words)
     {
         if (words.Contains("paid"))
@@ -43,13 +57,7 @@ internal class StartupHook
         if (taps != null)
         {
             BlockTapper.pattern = taps.Substring(5);
-            SceneManager.sceneLoaded += (scene, mode) =>
-            {
-                if (scene.name == GameLevels.MainLevel.ToString())
-                {
-                    new GameObject("BlockTapper").AddComponent<BlockTapper>();
-                }
-            };
+            AddOnMainLevel<BlockTapper>();
         }
     }
 }

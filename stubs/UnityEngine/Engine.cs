@@ -270,10 +270,7 @@ namespace UnityEngine
                     CopyFields(from, (Component)pair.Value, map);
                 }
             }
-            if (!(parent is null) || !clone.isAsset)
-            {
-                Engine.WakeHierarchy(clone);
-            }
+            Engine.WakeHierarchy(clone);
             return clone;
         }
 
