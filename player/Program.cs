@@ -26,8 +26,17 @@ public static class Program
         }
         if (!UnityHost.QuitRequested)
         {
-            Application.Quit();
+            Leave();
         }
+    }
+
+    /// <summary>
+    /// The user leaves the app: it loses focus, then quits.
+    /// </summary>
+    static void Leave()
+    {
+        UnityHost.SendApplicationFocus(false);
+        Application.Quit();
     }
 
     static void Run(string[] words)
@@ -64,7 +73,7 @@ public static class Program
                 Show();
                 break;
             case "quit":
-                Application.Quit();
+                Leave();
                 break;
             default:
                 Console.WriteLine("Unknown command: " + words[0]);
@@ -100,14 +109,17 @@ public static class Program
                 .FirstOrDefault(m => m.Name == words[2] && m.GetParameters().Length == args.Length);
             if (method != null)
             {
-                object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
                 try
                 {
-                    method.Invoke(mb, values);
+                    method.Invoke(mb, method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
                 }
                 catch (TargetInvocationException e)
                 {
                     Debug.LogException(e.InnerException);
+                }
+                catch (Exception e) when (e is InvalidCastException || e is FormatException)
+                {
+                    Console.WriteLine("Can't pass " + string.Join(" ", args) + " to " + words[2]);
                 }
                 return;
             }

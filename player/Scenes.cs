@@ -171,10 +171,13 @@ public static class Scenes
 
         GameObject offline = Panel("UI_OfflineGemsMenu", typeof(UIOfflineGemsMenu));
         Child(offline, "TimeIcon").AddComponent<UITimeIconAnim>();
+        Fill(offline);
+        offline.GetComponent<UIOfflineGemsMenu>().MaxObj.SetActive(false);
         PrefabUI(offline);
 
         GameObject settings = Panel("UI_SettingsMenu", typeof(UISettingsMenu));
         settings.GetComponent<UISettingsMenu>().masterMixer = mixer;
+        Child(settings, "PlayCount").AddComponent<UIStatValue>().StatID = GameStatistics.PLAY_COUNT;
         UISettings sliders = Child(settings, "Settings").AddComponent<UISettings>();
         Fill(sliders.gameObject);
         foreach (Slider volume in new[] { sliders.musicControl, sliders.soundEffectControl })
@@ -193,8 +196,7 @@ public static class Scenes
 
         GameObject reward = Panel("UI_VirtualCurrencyReward", typeof(UIVirtualCurrencyReward));
         reward.GetComponent<UIVirtualCurrencyReward>().BigGem = Child(reward, "BigGem");
-        reward.GetComponent<UIVirtualCurrencyReward>().BigGem.AddComponent<CanvasGroup>();
-        reward.GetComponent<UIVirtualCurrencyReward>().BigGem.AddComponent<UIComponentEnterAnimator>();
+        reward.GetComponent<UIVirtualCurrencyReward>().BigGem.AddComponent<UIComponentEnterAnimator>().CG = reward.GetComponent<UIVirtualCurrencyReward>().BigGem.AddComponent<CanvasGroup>();
         PrefabUI(reward);
 
         foreach (string name in new[] { "UI_InfoNotification", "UI_InfoNotificationMiddle" })
@@ -222,6 +224,7 @@ public static class Scenes
         GameObject combo = Ui("UI_ComboText", typeof(CanvasGroup), typeof(UIDynamicText), typeof(UIComponentEnterAnimator));
         combo.GetComponent<UIComponentEnterAnimator>().animType = UIComponentEnterAnimator.AnimType.FadeOutMovingUp;
         combo.GetComponent<UIComponentEnterAnimator>().isAutoReturnToPoolAfterAnim = true;
+        combo.GetComponent<UIComponentEnterAnimator>().CG = combo.GetComponent<CanvasGroup>();
         PrefabUI(combo);
     }
 

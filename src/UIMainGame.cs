@@ -189,6 +189,8 @@ public class UIMainGame : MonoBehaviour,IResetToDefaults {
 	{
 		if(Time.timeScale != 0)
 		{
+			if(onStopBlock != null)
+				onStopBlock();
 		}
 	}
 

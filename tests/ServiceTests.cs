@@ -137,12 +137,12 @@ public class ServiceTests
         string[] lines = host.Err.Split('\n').Where(l => l.StartsWith("[notifications]")).ToArray();
         Assert.StartsWith("[notifications] cleared (0 dropped)", lines[0]);
         Regex scheduled = new Regex("^\\[notifications\\] scheduled \"You have 240 FREE Gems ready to be collected!\" for (.+)Z$");
-        DateTime[] dates = lines.Where(l => scheduled.IsMatch(l)).Select(l => DateTime.Parse(scheduled.Match(l).Groups[1].Value)).ToArray();
+        int back = Array.FindIndex(lines, l => l.Contains("cleared (3 dropped)"));
+        DateTime[] dates = lines.Take(back).Where(l => scheduled.IsMatch(l)).Select(l => DateTime.Parse(scheduled.Match(l).Groups[1].Value)).ToArray();
         Assert.Equal(3, dates.Length);
         Assert.InRange((dates[0] - DateTime.Now).TotalHours, 11.9, 12.1);
         Assert.Equal(12, (dates[1] - dates[0]).TotalHours, 1);
         Assert.Equal(60, (dates[2] - dates[0]).TotalHours, 1);
-        Assert.Contains("[notifications] cleared (3 dropped)", lines.Skip(Array.FindLastIndex(lines, l => l.Contains("scheduled")) + 1));
     }
 
     [Fact]
