@@ -249,7 +249,7 @@ internal class ProgressWatch : MonoBehaviour
     {
         Report("player", string.Join(",", GameObject.FindGameObjectsWithTag("Player").Select(g => g.name)));
         float size = Camera.main.orthographicSize;
-        Report("view", Mathf.Abs(size - Mathf.Round(size)) < 0.001f ? Mathf.Round(size).ToString() : null);
+        Report("view", Math.Abs(size - Math.Round(size)) < 0.001f ? Math.Round(size).ToString() : null);
         AudioManager.Instance.masterMixer.GetFloat("masterVol", out float master);
         AudioManager.Instance.masterMixer.GetFloat("musicVol", out float music);
         Report("master", master.ToString());

@@ -707,11 +707,6 @@ namespace UnityEngine
         {
             return Engine.resources.TryGetValue(path, out Object o) ? o as T : null;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            return Engine.resources.Where(p => p.Key.StartsWith(path + "/")).Select(p => p.Value).OfType<T>().ToArray();
-        }
     }
 
     public class AsyncOperation : YieldInstruction

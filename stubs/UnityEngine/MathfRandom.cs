@@ -8,7 +8,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
-        public const float Epsilon = float.Epsilon;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }
@@ -41,39 +40,10 @@ namespace UnityEngine
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
         /// <summary>Halves go to the even neighbour (2.5 gives 2).</summary>
-        public static float Round(float f) { return (float)Math.Round(f); }
-
-        /// <summary>Halves go to the even neighbour (2.5 gives 2).</summary>
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
-
-        /// <summary>1 for zero and positive values, -1 for negative ones.</summary>
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-
-        /// <summary>True when a and b differ by less than a millionth of the larger magnitude (or a tiny absolute amount).</summary>
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-        }
-
-        /// <summary>Moves current towards target by at most maxDelta without overshooting.</summary>
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Math.Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + Sign(target - current) * maxDelta;
-        }
-
-        /// <summary>Wraps t into 0..length (like a modulo that is never negative).</summary>
-        public static float Repeat(float t, float length)
-        {
-            return Clamp(t - Floor(t / length) * length, 0f, length);
-        }
     }
 
     /// <summary>
@@ -86,7 +56,10 @@ namespace UnityEngine
         public static void InitState(int seed) { rng = new global::System.Random(seed); }
 
         /// <summary>In 0..1, both ends included.</summary>
-        public static float value { get { return rng.Next(0, (1 << 24) + 1) / (float)(1 << 24); } }
+        private static float Value()
+        {
+            return rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);
+        }
 
         /// <summary>Min included, max excluded; min when they are equal; (max, min] when max is below min.</summary>
         public static int Range(int min, int max)
@@ -105,7 +78,7 @@ namespace UnityEngine
         /// <summary>Both ends included.</summary>
         public static float Range(float min, float max)
         {
-            float r = min + (max - min) * value;
+            float r = min + (max - min) * Value();
             return Mathf.Clamp(r, Math.Min(min, max), Math.Max(min, max));
         }
 
@@ -115,7 +88,7 @@ namespace UnityEngine
             get
             {
                 double angle = rng.NextDouble() * 2.0 * Math.PI;
-                double r = Math.Sqrt(value);
+                double r = Math.Sqrt(Value());
                 return new Vector2((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)));
             }
         }

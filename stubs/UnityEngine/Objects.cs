@@ -561,16 +561,6 @@ namespace UnityEngine
             get { return parentValue is null ? this : parentValue.root; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public IEnumerator GetEnumerator()
         {
             return children.ToList().GetEnumerator();
@@ -626,20 +616,6 @@ namespace UnityEngine
                 parentValue.children.Remove(this);
                 parentValue.children.Insert(0, this);
             }
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (!(parentValue is null))
-            {
-                parentValue.children.Remove(this);
-                parentValue.children.Add(this);
-            }
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parentValue is null ? 0 : parentValue.children.IndexOf(this);
         }
 
         public Vector3 localPosition
