@@ -125,11 +125,6 @@ namespace UnityEngine
             get { return _transform; }
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public bool activeSelf
         {
             get { return activeSelfValue; }
@@ -337,7 +332,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
+        internal bool isActiveAndEnabled
         {
             get { return enabledValue && go.activeInHierarchy; }
         }
@@ -436,11 +431,7 @@ namespace UnityEngine
             }
             try
             {
-                object result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
-                if (result is IEnumerator routine && target.go.activeInHierarchy)
-                {
-                    target.StartCoroutine(routine);
-                }
+                m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
             }
             catch (TargetInvocationException e)
             {
