@@ -465,7 +465,12 @@ internal class PartsTiles : MonoBehaviour
 {
     UIBallSelectMenu menu;
 
-    IEnumerator Start()
+    void Start()
+    {
+        StartCoroutine(Open());
+    }
+
+    IEnumerator Open()
     {
         yield return new WaitForSeconds(1f);
         GameObject obj = new GameObject("UI_BallSelectMenu", typeof(RectTransform));
