@@ -98,7 +98,7 @@ public class PickupTests
     [Fact]
     public void BoostTakesTwentyGemsLandsTenBlocksThenSlowsDown()
     {
-        Host host = Prepared(Host.SaveWithGems(20), false).Run("pickupwatch", Play.Concat(new[] { "wait 1", "click UI_MainGame BoostClick", "show", "wait 12", "show" }).ToArray());
+        Host host = Prepared(Host.SaveWithGems(20), false).Run("seed,pickupwatch", Play.Concat(new[] { "wait 1", "click UI_MainGame BoostClick", "show", "wait 12", "show" }).ToArray());
         string[] shows = host.Shows;
         Assert.Matches("BoostStatusText: (WOOOOO!|AW YEAH!|SPEEEED!|POWERRR!)\n", shows[0]);
         Assert.Equal(0, Gems(shows[0]));
