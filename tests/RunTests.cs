@@ -123,7 +123,7 @@ public class RunTests
     [Fact]
     public void PerfectWindowComboCapAndSpeedRamp()
     {
-        string marks = "runat=0.05;0.15;0;0;0;0;0;0;0.2;0;" + string.Join(";", Enumerable.Repeat("0", 150));
+        string marks = "taps=0.05;0.15;0;0;0;0;0;0;0.2;0;" + string.Join(";", Enumerable.Repeat("0", 150));
         Host host = Host.WithTutorialDone().Run("runprobe," + marks, Start.Concat(new[] { "wait 95" }).ToArray());
         float[] scores = Probe(host, "score").Prepend(0).ToArray();
         Assert.Equal(new float[] { 2, 1, 2, 3, 4, 5, 6, 6, 1, 2 }, scores.Zip(scores.Skip(1), (a, b) => b - a).Take(10));
@@ -138,27 +138,17 @@ public class RunTests
 
 /// <summary>
 /// Hook word "runprobe": prints each score, the end of each run, the demo taps of a closed
-/// tutorial and the speed every 5 s of play; "runat=m1;m2;..." taps block n+1 when it is about m_n
-/// from the line.
+/// tutorial and the speed every 5 s of play.
 /// </summary>
 internal class RunProbe : MonoBehaviour
 {
-    static float[] marks = new float[0];
-    float played, nextReport, lastX;
-    int blocks;
-    bool tapped;
-    GameObject block;
+    float played, nextReport;
 
     static void OnHostStart(string[] words)
     {
         if (!words.Contains("runprobe"))
         {
             return;
-        }
-        string at = words.FirstOrDefault(w => w.StartsWith("runat="));
-        if (at != null)
-        {
-            marks = at.Substring(6).Split(';').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
         }
         ScoringSystem.onScoreUpdated += () => Console.WriteLine("probe score " + ScoringSystem.Instance.SessionScore);
         GameManager.onGameEnd += () => Console.WriteLine("probe end 0");
@@ -187,23 +177,5 @@ internal class RunProbe : MonoBehaviour
             nextReport += 5f;
         }
         played += Time.deltaTime;
-        GameObject last = EnvironmentGenerator.Instance.lastSpawnedBlock;
-        if (last == null)
-        {
-            return;
-        }
-        float x = last.transform.position.x, step = x - lastX;
-        lastX = x;
-        if (last != block)
-        {
-            block = last;
-            blocks++;
-            tapped = false;
-        }
-        else if (!tapped && blocks >= 2 && blocks - 2 < marks.Length && step != 0 && Mathf.Abs(Mathf.Abs(x + step) - marks[blocks - 2]) <= Mathf.Abs(step) / 2)
-        {
-            tapped = true;
-            UnityHost.Tap();
-        }
     }
 }

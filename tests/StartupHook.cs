@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -8,8 +9,8 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The tests' own code inside a host process (DOTNET_STARTUP_HOOKS), chosen by TEST_HOOK, a list of
 /// words: "paid" lets the next purchase through; "seed" fixes the random sequence; "report" prints
-/// whether music plays at exit; "taps=PPN..." taps each sliding block after the first, P perfectly
-/// on the line, N about 0.3 off it, - not at all.
+/// whether music plays at exit; "taps=PPN..." taps each sliding block after the first at its mark
+/// (see BlockTapper.Parse).
 /// </summary>
 internal class StartupHook
 {
@@ -56,7 +57,7 @@ internal class StartupHook
         string taps = words.FirstOrDefault(w => w.StartsWith("taps="));
         if (taps != null)
         {
-            BlockTapper.pattern = taps.Substring(5);
+            BlockTapper.Parse(taps.Substring(5));
             AddOnMainLevel<BlockTapper>();
         }
     }
@@ -67,34 +68,44 @@ internal class StartupHook
 /// </summary>
 internal class BlockTapper : MonoBehaviour
 {
-    internal static string pattern;
+    internal static float[] marks;
     GameObject block;
     int blocks;
     float lastX;
-    bool done;
+    bool tapped;
+
+    /// <summary>
+    /// One mark a block after the first: P on the line, N 0.3 off it, - no tap; or numbers, how far
+    /// off the line, separated by ';'.
+    /// </summary>
+    internal static void Parse(string pattern)
+    {
+        marks = pattern.Contains(';') || char.IsDigit(pattern[0])
+            ? pattern.Split(';').Select(m => float.Parse(m, CultureInfo.InvariantCulture)).ToArray()
+            : pattern.Select(c => c == 'P' ? 0f : c == 'N' ? 0.3f : float.NaN).ToArray();
+    }
 
     void Update()
     {
-        EnvironmentGenerator generator = EnvironmentGenerator.Instance;
-        if (!GameManager.Instance.isGameInProgress || generator.lastSpawnedBlock == null)
+        GameObject last = EnvironmentGenerator.Instance.lastSpawnedBlock;
+        if (!GameManager.Instance.isGameInProgress || last == null)
         {
             return;
         }
-        if (generator.lastSpawnedBlock != block)
-        {
-            block = generator.lastSpawnedBlock;
-            blocks++;
-            lastX = block.transform.position.x;
-            done = blocks < 2 || blocks - 2 >= pattern.Length || pattern[blocks - 2] == '-';
-            return;
-        }
-        float x = block.transform.position.x;
-        float next = x + (x - lastX);
+        float x = last.transform.position.x;
+        float step = x - lastX;
         lastX = x;
-        float mark = pattern.Length > blocks - 2 && blocks >= 2 && pattern[blocks - 2] == 'N' ? 0.3f : 0f;
-        if (!done && x != next && Mathf.Abs(Mathf.Abs(next) - mark) < 0.04f)
+        if (last != block)
         {
-            done = true;
+            block = last;
+            blocks++;
+            tapped = false;
+            return;
+        }
+        int i = blocks - 2;
+        if (!tapped && i >= 0 && i < marks.Length && step != 0f && Mathf.Abs(Mathf.Abs(x + step) - marks[i]) <= Mathf.Abs(step) / 2f)
+        {
+            tapped = true;
             UnityHost.Tap();
         }
     }
