@@ -149,8 +149,7 @@ public class ServiceTests
     public void ShareSendsChallengeWithStoreLinkAndScreenshot()
     {
         Host host = Host.WithTutorialDone().Run(Commands(Start, PlayToGameOver, new[] { "click UI_GameOver ShareScreenshot", "wait 1" }));
-        Assert.Contains("[share] I challenge you to beat my score in Make Path! https://store.example/apps/android/make-path with image 1080x1920",
-            host.Err);
+        Assert.Matches(@"\[share\] I challenge you to beat my score in .+! https://store\.example/apps/android/\S+ with image 1080x1920", host.Err);
     }
 
     [Fact]

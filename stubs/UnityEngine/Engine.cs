@@ -583,7 +583,7 @@ namespace UnityEngine
 
         public static string identifier
         {
-            get { return "com.example.makepath"; }
+            get { return "com.example.game"; }
         }
 
         /// <summary>
