@@ -1,7 +1,6 @@
 // Stand-in for the GameAnalytics SDK: progression events are recorded in memory, nothing is sent.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 
 namespace GameAnalyticsSDK
 {
@@ -15,11 +14,6 @@ namespace GameAnalyticsSDK
     {
         private static readonly List<string> events = new List<string>();
 
-        /// <summary>
-        /// Each progression event in order, as written after "[analytics] ", e.g. "Start game" or
-        /// "Complete game score 12".
-        /// </summary>
-        public static readonly ReadOnlyCollection<string> ProgressionEvents = new ReadOnlyCollection<string>(events);
 
         public static void Initialize()
         {

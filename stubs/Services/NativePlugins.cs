@@ -1,7 +1,6 @@
 // Stand-in for Voxel Busters Native Plugins: local notifications, the native share sheet and popover placement.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
@@ -88,11 +87,7 @@ namespace VoxelBusters.NativePlugins
 
         internal NotificationService()
         {
-            Scheduled = new ReadOnlyCollection<CrossPlatformNotification>(scheduled);
         }
-
-        /// <summary>The notifications scheduled and not yet cleared or cancelled, in order.</summary>
-        public IList<CrossPlatformNotification> Scheduled { get; private set; }
 
         /// <summary>Permission is taken as granted.</summary>
         public void RegisterNotificationTypes(NotificationType types)
