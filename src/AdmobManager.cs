@@ -85,6 +85,8 @@ public class AdmobManager : VELTEREL_WB_Singleton<AdmobManager>, IInitCallBack
 
     public void ShowBannerAd()
     {
+        // A banner already shown is hidden and destroyed before its reference is replaced.
+        HideBannerAd();
         string bannerAdID = string.Empty;
 
         bannerView = new BannerView(bannerAdID, AdSize.Banner, AdPosition.Bottom);

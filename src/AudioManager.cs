@@ -30,7 +30,7 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
     /// Sources paused by PauseAllAudio; the playback loops treat a paused source as still playing
     /// so it is not returned to the pool or skipped.
     /// </summary>
-    private List<AudioSource> pausedStateList = new List<AudioSource>();
+    private HashSet<AudioSource> pausedStateList = new HashSet<AudioSource>();
 
     private float fadeOutDuration = 0.25f;
     private float fadeInDuration = 1.0f;
@@ -45,6 +45,7 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 
     private Coroutine playlistCoroutine = null;
     private AudioSource playListSource = null;
+    private int playListRequests = 0;
 
     /// <summary>
     /// Builds the pool before applying volumes, then subscribes so every scene load reapplies saved
@@ -90,8 +91,9 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
     {
         float musicVol = PlayerPrefs.GetFloat("MusicVolume", 0f);
         float sfxVol = PlayerPrefs.GetFloat("SFXVolume", 0f);
-        masterMixer.SetFloat("musicVol", musicVol);
-        masterMixer.SetFloat("sfxVol", sfxVol);
+        // A saved -40, the sliders' bottom, is silence (-80), as UISettings applies it.
+        masterMixer.SetFloat("musicVol", musicVol == -40 ? -80 : musicVol);
+        masterMixer.SetFloat("sfxVol", sfxVol == -40 ? -80 : sfxVol);
 
         int mutePref = PlayerPrefs.GetInt("MuteToggle", 0);
         masterMixer.SetFloat("masterVol", mutePref == 1? -80:0);
@@ -139,16 +141,19 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 
 	/// <summary>
 	/// The flag stays set until the old playlist has faded out, so the new playlist coroutine waits
-	/// rather than playing over it.
+	/// rather than playing over it. A second call during that fade replaces the first.
 	/// </summary>
 	public void PlayPlayList(List<AudioClip> clips, float volume = musicSourceVolume, bool isLoop = true, bool isRandom = false)
 	{
 		if (clips != null)
 		{
 			isBusyStoppingAudioSources = true;
+			int request = ++playListRequests;
 
 			StopPlayList(() =>
 			{
+				if (request != playListRequests)
+					return;
 				isBusyStoppingAudioSources = false;
 				// The music source is taken only after the old one has gone back to the pool, so
 				// the same component can be reused.
@@ -209,6 +214,11 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 {
             clip = soundCache[clipName];
         }
+
+        if (clip == null)
+        {
+            return null;
+        }
         
         AudioSource s = GetSource(SourceType.SFX, isLoop);
         s.loop = isLoop;
@@ -219,9 +229,9 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 
     public void SetMusicVolume(float percent)
     {
-        // Scales the current volume rather than setting it, so two calls with 0.5 leave a 0.75
-        // source at 0.1875.
-        playListSource.volume = percent * playListSource.volume;
+        // A share of the music source's full volume, so two calls with 0.5 leave it at 0.375.
+        if (playListSource != null)
+            playListSource.volume = percent * musicSourceVolume;
     }
 
     /// <summary>
@@ -420,9 +430,9 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 				RandomizePlaylist(clips);
 			}
 
-			// When loop is false this block plays nothing at all. When true it cycles through the
-			// list until the coroutine is stopped.
-			while (loop) 
+			// Plays the list once; when loop is true it cycles through the list until the coroutine
+			// is stopped.
+			do 
 			{
 				for (int i = 0; i < clips.Count; i++) 
 				{
@@ -435,7 +445,7 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
                         yield return new WaitForSeconds(1f);
                     }
 				}
-			}
+			} while (loop);
 		}
 		yield return null;
     }
@@ -468,8 +478,8 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
     }
 
     /// <summary>
-    /// Reuses the last pooled source, or adds a new component when the pool is empty. A newly added
-    /// source is not put in the SFX tracking lists.
+    /// Reuses the last pooled source, or adds a new component when the pool is empty. SFX sources
+    /// are put in the tracking lists either way.
     /// </summary>
     AudioSource GetSource(SourceType type, bool isLoop)
     {
@@ -479,22 +489,22 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
         {
             s = audioSourcePool[audioSourcePool.Count - 1];
             audioSourcePool.RemoveAt(audioSourcePool.Count - 1);
-
-            if (type == SourceType.SFX)
-            {
-                if (isLoop)
-                {
-                    loopingSources.Add(s);
-                }
-                else
-                {
-                    playingSources.Add(s);
-                }
-            }
         }
         else
         {
             s = gameObject.AddComponent<AudioSource>();
+        }
+
+        if (type == SourceType.SFX)
+        {
+            if (isLoop)
+            {
+                loopingSources.Add(s);
+            }
+            else
+            {
+                playingSources.Add(s);
+            }
         }
 
         ConnectSourceToGroup(s, type);

@@ -143,6 +143,8 @@ public class CameraFollow : MonoBehaviour
     void GameManager_onGameStart ()
     {
         LeanTween.cancel(gameObject);
+        // The cancel drops a pending boost-end reset, so a new run starts without catch-up.
+        isBoostLerp                                     = false;
         LeanTween.move(gameObject, gameStartCamPos, 0.5f).setEase(LeanTweenType.easeOutQuad);
         LeanTween.rotate(gameObject, gameSartCamEuler, 0.5f).setEase(LeanTweenType.easeOutQuad);
         LeanTween.value(gameObject, Camera.main.fieldOfView, defCamFOV, 0.5f).setOnUpdate((float val) =>
@@ -169,9 +171,8 @@ public class CameraFollow : MonoBehaviour
             }
             else
             {
-                // Must match the player's step; the player also multiplies speedMult, so during
-                // the start ramp the camera moves ahead.
-                transform.position                      += new Vector3(0, 0, 1) * envGen.gameSpeed * Time.deltaTime * extraOperationMult;
+                // Matches the player's step, its start ramp included.
+                transform.position                      += new Vector3(0, 0, 1) * envGen.gameSpeed * Time.deltaTime * extraOperationMult * target.GetComponent<PlayerController>().SpeedMult;
             }
         }
 	}

@@ -8,6 +8,7 @@ public class CameraShake : MonoBehaviour {
     Vector3 shakeVec;
 
     float shakeDamper = 1f;
+    int damperTweenId = -1;
 
     IEnumerator ShakeCameraUpdate() {
             while (isShake) {
@@ -32,15 +33,18 @@ public class CameraShake : MonoBehaviour {
     }
 
     public void ShakeCam(float time) {
+        // A shake still running gives way to this one.
+        StopAllCoroutines();
+        LeanTween.cancel(damperTweenId);
         isShake = true;
         shakeDuration = time;
         shakeDamper = 1f;
 
         // The damper eases from 1 to 0 over the shake time, so the motion fades instead of
         // stopping hard.
-        LeanTween.value(gameObject, 1f, 0, time).setEase(LeanTweenType.easeOutSine).setOnUpdate(val => {
+        damperTweenId = LeanTween.value(gameObject, 1f, 0, time).setEase(LeanTweenType.easeOutSine).setOnUpdate(val => {
             shakeDamper = val;
-        });
+        }).uniqueId;
         StartCoroutine(ShakeCameraUpdate());
     }
 }

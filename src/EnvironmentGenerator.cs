@@ -745,6 +745,9 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
         boostStartBlk = blkCounter;
         boostExtra = extraBoost;
         isBoostMode = true;
+        // Each boost counts its own blocks and ends on its own, whatever an earlier one left set.
+        isBoostModeEnding = false;
+        finalBoostBlkGenerated = false;
 
         // The boost multiplier runs linearly from 1 at an extra of 0 to 1.2 at an extra of 10,
         // then is clamped. An extra of 5 gives 1.1 and speed 4.4.

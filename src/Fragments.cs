@@ -28,8 +28,8 @@ public class Fragments : MonoBehaviour
     [ContextMenu("AlignChildren")]
     public void GeneratePoints()
     {
-        // The result includes this transform itself, which the loop skips when placing points.
-        fragments                                       = transform.GetComponentsInChildren<Transform>();
+        // Only the children are fragments; this transform itself is left out.
+        fragments                                       = System.Array.FindAll(transform.GetComponentsInChildren<Transform>(), t => t != transform);
 
         for(int i = 0; i < fragments.Length; i++)
         {

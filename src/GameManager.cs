@@ -220,6 +220,8 @@ public bool isTempTutorialLoad=false; //This means we're loading a level to show
 
 		if(PlayerPrefs.GetInt("TutorialFinished",0)==0){
 			isTutorialLevel=true;
+		}else{
+			isTutorialLevel=false;
 		}
 
 		canTouchTutorialLevel = false;

@@ -74,6 +74,7 @@ public class GameStatistics:VELTEREL_WB_Singleton<GameStatistics>,IInitCallBack{
 		CreateNewStat(HIGHSCORE,"Highscore",0);
 		CreateNewStat(PLAY_COUNT,"Play Count",0);
 		CreateNewStat(PLAY_TIME,"Time Played",0,false);
+		CreateNewStat(DIAMONDS_COLLECTED,"Diamonds Collected",0);
 	}
 
 	/// <summary>

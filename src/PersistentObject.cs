@@ -6,12 +6,25 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class PersistentObject : MonoBehaviour
 {
+    /// <summary>
+    /// The first persistent object to wake; it is the one kept.
+    /// </summary>
+    static GameObject original;
+
     //Make this object persistent and allow creation of only one instance of it.
     void Awake()
     {
         DontDestroyOnLoad(gameObject);
 
+        if (original == null)
+            original = gameObject;
+
         SceneManager.sceneLoaded                   += SceneManager_sceneLoaded;
+    }
+
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded                   -= SceneManager_sceneLoaded;
     }
 
     //Check if multiple instances of this object exist, if yes then delete rest, making sure only one instance exists at any time
@@ -21,11 +34,11 @@ public class PersistentObject : MonoBehaviour
 
         if (objs.Length > 1) 
         {
-            // Keeps whichever object comes first in the search result; the order is not guaranteed
-            // to be the original.
-            for (int i = 1; i < objs.Length; i++)
+            // Keeps the original, wherever it comes in the search result.
+            for (int i = 0; i < objs.Length; i++)
             {
-                Destroy(objs[i]);
+                if (objs[i] != original)
+                    Destroy(objs[i]);
             }
         }
     }

@@ -26,6 +26,7 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 	/// before then.
 	/// </summary>
 	private float speedMult					                = 0;
+	public float SpeedMult { get { return speedMult; } }
 
 	private EnvironmentGenerator envGen;
 

@@ -70,8 +70,8 @@ public class SocialPlatformManager : VELTEREL_WB_Singleton<SocialPlatformManager
 
 	public void PostHighscore(int score)
 	{
-		// Uses the Android leaderboard id on every platform; the result is ignored.
-		Social.ReportScore (score, hs_lb_id_android, (bool isSuccess) => {
+		// Each platform posts to its own leaderboard id; the result is ignored.
+		Social.ReportScore (score, Application.platform == RuntimePlatform.IPhonePlayer ? hs_lb_is_ios : hs_lb_id_android, (bool isSuccess) => {
 		});
 	}
 

@@ -66,7 +66,7 @@ public class UIBallSelector : MonoBehaviour {
 		string charId = VELTEREL_WB_Singleton<GameDataManager>.Instance.GetCurrentSelectedCharacter();
 		if(charId == _bd.ID)
 		{
-			SelectBall();
+			SelectedIndicator.enabled = true;
 		}
 		else
 		{

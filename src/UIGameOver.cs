@@ -149,6 +149,9 @@ public class UIGameOver : MonoBehaviour {
 	{
 		ShareObject.SetActive (true);
 		//Store the reference of screenshot take and show them on the screen when this object enters screen
+		// The previous game over's capture is released before a new one is made.
+		if (SSImg.texture is RenderTexture)
+			((RenderTexture)SSImg.texture).Release();
 		RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 24);
 
 		foreach (Camera cam in Camera.allCameras) 
@@ -222,6 +225,8 @@ public class UIGameOver : MonoBehaviour {
 
 		NPBinding.UI.SetPopoverPointAtLastTouchPosition();
 		NPBinding.Sharing.ShowView(shareView, (eShareResult res) => {
+			// The shared image is only needed until the sheet closes.
+			Destroy(tx);
 		});
 	}
 }

@@ -24,6 +24,7 @@ public class UIGemFragments : MonoBehaviour {
 
 	public void Initialize(GameObject target,Action callback)
 	{
+		gemTweensCompleted = 0;
 		var posInScreenToTweenTo = VELTEREL_Utilities.GetScreenPosForObject (target,parentCanvas);
 		Vector2 posInLocalSpaceToTweenTo;
 		// Turns the target's screen position into this object's local space so the
@@ -72,8 +73,6 @@ public class UIGemFragments : MonoBehaviour {
 	{
 		gemTweensCompleted++;
 
-		// gemTweensCompleted is never reset, so a second burst on the same object will not hide it
-		// again.
 		if(gemTweensCompleted == gems.Length)
 		{
 			gameObject.SetActive(false);

@@ -7,7 +7,9 @@ public class UILevelLoading : MonoBehaviour {
 
 	public void ShowLoading(Action callBack)
 	{
-		// The fade always starts from fully clear, even if a hide was still in progress.
+		// The fade always starts from fully clear; a hide still in progress is cancelled so it
+		// cannot close the screen during loading.
+		LeanTween.cancel (gameObject);
 		cg.alpha = 0;
 		gameObject.SetActive (true);
 

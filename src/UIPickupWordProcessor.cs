@@ -81,10 +81,13 @@ public class UIPickupWordProcessor : MonoBehaviour {
             RewardReadyShineFX.SetActive(true);
 
             // A 2-second value tween used only as a timer before showing the tap hint.
-            // CollectReward cancels it so the hint cannot appear after collecting.
-            LeanTween.value(FingerTapHintObj, 0f, 1f, 2f).setOnComplete(() => {
-                FingerTapHintObj.SetActive(true);
-            });
+            // CollectReward cancels it, and a reward collected before it starts skips it, so the
+            // hint cannot appear after collecting.
+            if(pwd.currentWordIndex == pwd.lastCompletedWordIndex) {
+                LeanTween.value(FingerTapHintObj, 0f, 1f, 2f).setOnComplete(() => {
+                    FingerTapHintObj.SetActive(true);
+                });
+            }
             VELTEREL_WB_Singleton<AudioManager>.Instance.PlayAudioClip("WordComplete", .5f);
         }
         else {
@@ -94,9 +97,9 @@ public class UIPickupWordProcessor : MonoBehaviour {
                 // the animation lights it.
                 WordText.text = ProcessWord(sessionPickups[0]);
 
-                // Indices are zero-based, so picking index 2 of a five-letter word fills (2+1)/5 =
-                // 0.6.
-                float firstPickedFillPercent = (float) (sessionPickups[0] + 1) / currPickupWord.Length;
+                // The fill matches the letters lit: with index 2 first picked this session, two of
+                // five are lit and it fills 2/5 = 0.4.
+                float firstPickedFillPercent = (float) sessionPickups[0] / currPickupWord.Length;
                 RewardFillImage.fillAmount = firstPickedFillPercent;
             }
             else {

@@ -58,8 +58,8 @@ public class UISettings : MonoBehaviour {
         musicControl.value = savedMusicVol;
         soundEffectControl.value = savedSFXVol;
 
-        masterMixer.SetFloat("musicVol", savedMusicVol);
-        masterMixer.SetFloat("sfxVol", savedSFXVol);
+        SetMusicVolume(savedMusicVol);
+        SetSoundEffectsVolume(savedSFXVol);
 
         this.muteToggle.isOn = (muteToggle == 1) ? true : false;
         // -80 is the mixer's floor, so a saved mute silences the master bus.

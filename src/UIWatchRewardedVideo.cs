@@ -34,6 +34,8 @@ public class UIWatchRewardedVideo : MonoBehaviour {
     public void WatchAd() {
         if (!isClosed) {
 
+            // Set first, as in Skip, so the ad's answer is the only one reported.
+            isClosed = true;
             // Stops the countdown, so its timeout cannot report false while the ad is showing.
             LeanTween.cancel(gameObject);
             VELTEREL_WB_Singleton<VELTEREL_AdManager>.Instance.ShowRewardedVideo((isSuccess) => {

@@ -181,6 +181,8 @@ public class VELTEREL_TransformManipulator : MonoBehaviour
 
     Quaternion _defRot;
 
+    float _defRotAngle;
+
     Vector3 _currPos;
 
     LeanTweenType _easeTypeFirstHalf;
@@ -270,6 +272,8 @@ public class VELTEREL_TransformManipulator : MonoBehaviour
 
     {
 
+        _defRotAngle = _rotAngle;
+
         StartMovementBasedOnType();
 
     }
@@ -279,6 +283,15 @@ public class VELTEREL_TransformManipulator : MonoBehaviour
     void OnDisable()
 
     {
+        // Loops, tweens and pending trigger reactions stop with the object, so none outlive the
+        // reset below and OnEnable starts the only loop.
+        StopAllCoroutines();
+
+        LeanTween.cancel(gameObject);
+
+        // HalfAndBack flips the angle each swing; the authored one comes back.
+        _rotAngle = _defRotAngle;
+
         if (rb != null)
         {
             // This makes the body kinematic before the pose is written, so the physics body does
@@ -588,11 +601,11 @@ public class VELTEREL_TransformManipulator : MonoBehaviour
 
     {
 
-        LeanTweenType _ease = LeanTweenType.linear;
+        LeanTweenType _ease = _easeTypeFirstHalf;
 
 
 
-        // OnTriggerFreeFall is not included here, so it keeps the linear ease.
+        // OnTriggerFreeFall is not included here, so it keeps the rotate type's ease.
         if (_type == ManipulationType.OnTriggerMove || _type == ManipulationType.OnTriggerRotate)
 
         {
@@ -856,6 +869,11 @@ public class VELTEREL_TransformManipulator : MonoBehaviour
 
         float amt = GetMoveStepAmt();
 
+        // With no steps there is nothing to move.
+        if (_moveStepCount < 1)
+
+            yield break;
+
         int cycleCount = 0;
 
         int dir = 1;
@@ -876,8 +894,6 @@ public class VELTEREL_TransformManipulator : MonoBehaviour
 
 
 
-            // When _moveStepCount is 0 nothing moves, and this loop only yields on the start
-            // delay, so it would spin without pause.
             for (int i = 0; i < _moveStepCount; i++)
 
             {

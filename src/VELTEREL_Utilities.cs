@@ -31,11 +31,11 @@ public class VELTEREL_Utilities
     }
 
     /// <summary>
-    /// Returns maxRange items without repeats, or null when maxRange exceeds the pool size.
-    /// Reorders valuesPool in place. minRange is the lowest index that can be picked.
+    /// Returns maxRange items without repeats, or null when maxRange exceeds the slots from
+    /// minRange on. Reorders valuesPool in place. minRange is the lowest index that can be picked.
     /// </summary>
     public static List<T> GetRandomUniqueValues<T>(int minRange, int maxRange, List<T> valuesPool) {
-        if(maxRange <= valuesPool.Count) {
+        if(maxRange <= valuesPool.Count - minRange) {
             List<T> list = new List<T>();
             int i = valuesPool.Count - 1;
 
@@ -117,9 +117,8 @@ public class VELTEREL_Utilities
         float rot = Mathf.Atan2(targetDir.y, targetDir.x) * Mathf.Rad2Deg;
         rot -= 90f;
         Vector3 rotVec = new Vector3(0, 0, rot);
-        // Unlike the GameObject overload, this sets local angles, so the result differs under a
-        // rotated parent.
-        obj.transform.localEulerAngles = rotVec;
+        // As in the GameObject overload, the angle is a world one.
+        obj.transform.eulerAngles = rotVec;
     }
 
     /// <summary>
@@ -146,8 +145,8 @@ public class VELTEREL_Utilities
 
     //THIS IS ONLY FOR THE CHANCE OF DROP AND NO OTHER THING, 100 WILL GUARANTEE THE DROP
     public static bool GetChance(int chance) {
-        // Range(0, 101) yields 0..100, so 100 always passes and 0 still passes one time in 101.
-        int value = UnityEngine.Random.Range(0, 101);
+        // Range(1, 101) yields 1..100, so 100 always passes and 0 never does.
+        int value = UnityEngine.Random.Range(1, 101);
         if (value <= chance) {
             return true;
         } else {
@@ -212,9 +211,9 @@ public class VELTEREL_Utilities
 
     public static Texture2D GetTexture2DFromSprite(Sprite sprite)
     {
-        // A sprite narrower than its texture gets its pixels copied into a new texture, which
+        // A sprite smaller than its texture gets its pixels copied into a new texture, which
         // needs a readable source. Otherwise the sprite's own texture is returned.
-        if (sprite.rect.width != sprite.texture.width)
+        if (sprite.rect.width != sprite.texture.width || sprite.rect.height != sprite.texture.height)
         {
             var newText = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
             var pixels = sprite.texture.GetPixels((int)sprite.textureRect.x,
@@ -320,7 +319,7 @@ public class VELTEREL_Utilities
             d = -d;
             double reall = -b / (2 * a);
             double img = System.Math.Sqrt(d) / (2 * a);
-            Debug.Log("Two Imaginary Solutions" + img);
+            Debug.Log("Two Imaginary Solutions: " + reall + " +/- " + img + "i");
         } else {
             double reall = (-b + System.Math.Sqrt(d)) / (2 * a);
             Debug.Log("One Real Solution: " + reall);

@@ -97,13 +97,13 @@ public class PartsTests
         Host host = Start(300, "Truck", "Truck").Run("tiles", new[] { "wait 3", "show" });
         Assert.Equal(new[]
         {
-            "open: Cube0b Car250+ Truck500b* Airplane1000- | 300 Truck | Cube,Truck False True | 4 UIClick",
+            "open: Cube0b Car250+ Truck500b* Airplane1000- | 300 Truck | Cube,Truck False True | 4",
             "select Car: Cube0b Car250+ Truck500b* Airplane1000- | 300 Truck | Cube,Truck False True | 4 UIError",
             "select Cube: Cube0b* Car250+ Truck500b Airplane1000- | 300 Cube | Cube,Truck True True | 4 UIClick",
             "unlock Airplane: Cube0b* Car250+ Truck500b Airplane1000- | 300 Cube | Cube,Truck True True | 4 UIError",
             "unlock Car: Cube0b Car250b* Truck500b Airplane1000- | 50 Car | Cube,Car,Truck False False | 4 ChaChing UIClick",
             "reset:  | 50 Car | Cube,Car,Truck False False | 4",
-            "reopen: Cube0b Car250b* Truck500b Airplane1000- | 50 Car | Cube,Car,Truck False False | 4 UIClick",
+            "reopen: Cube0b Car250b* Truck500b Airplane1000- | 50 Car | Cube,Car,Truck False False | 4",
         }, host.Out.Split('\n').Where(l => l.StartsWith("tiles ")).Select(l => l.Substring(6)));
         Assert.Equal(4, host.LastShow.Split('\n').Count(l => l.Trim() == "UI_BallSelector"));
         SaveData saved = host.ReadSave();
@@ -179,10 +179,11 @@ public class PartsTests
         GameObject cam = new GameObject("PartsCamera") { tag = "MainCamera" };
         cam.AddComponent<Camera>();
         ObjectPool pool = new GameObject("PartsPool").AddComponent<ObjectPool>();
+        // The root holds the gems and is not one of them: it has no renderer or body and stays put.
         GameObject prefab = new GameObject("PartsGems");
-        foreach (GameObject gem in new[] { prefab, new GameObject("A"), new GameObject("B") })
+        foreach (GameObject gem in new[] { new GameObject("A"), new GameObject("B") })
         {
-            gem.transform.SetParent(gem == prefab ? null : prefab.transform);
+            gem.transform.SetParent(prefab.transform);
             gem.AddComponent<MeshRenderer>().enabled = false;
             gem.AddComponent<Rigidbody>().isKinematic = true;
         }
@@ -196,6 +197,7 @@ public class PartsTests
         Step(10);
         Assert.All(gems.GetComponentsInChildren<Rigidbody>(), b => Assert.True(b.isKinematic));
         Step(65);
+        Assert.Equal(Vector3.zero, gems.transform.position);
         Assert.False(gems.activeSelf);
         Assert.All(gems.GetComponentsInChildren<MeshRenderer>(true), r => Assert.False(r.enabled));
         Destroy(cam, pool.gameObject);

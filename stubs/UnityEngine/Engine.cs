@@ -113,7 +113,11 @@ namespace UnityEngine
             GameObject go = obj as GameObject;
             if (go == null)
             {
-                Component c = (Component)obj;
+                if (!(obj is Component c))
+                {
+                    obj.destroyed = true;
+                    return;
+                }
                 if (c is MonoBehaviour mb)
                 {
                     Disable(mb);

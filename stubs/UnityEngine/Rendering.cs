@@ -187,6 +187,13 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        /// <summary>
+        /// Nothing is drawn here, so there is nothing to free.
+        /// </summary>
+        public void Release()
+        {
+        }
     }
 
     public class Sprite : Object
