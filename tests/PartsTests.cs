@@ -274,7 +274,56 @@ public class PartsTests
         Assert.InRange(obj.transform.position.y, 4f, 7f);
         obj.SetActive(false);
         Assert.Equal(new Vector3(1f, 2f, 3f), obj.transform.position);
-        Destroy(obj);
+        // Nothing it started moves it while it is away, and turning the script off stops its loop.
+        Step(30);
+        Assert.Equal(new Vector3(1f, 2f, 3f), obj.transform.position);
+        obj.SetActive(true);
+        Step(45);
+        mover.enabled = false;
+        Step(90);
+        Assert.Equal(new Vector3(1f, 2f, 3f), obj.transform.position);
+        // Step moves with no step count move nothing and hold up no frame.
+        GameObject stepper = new GameObject("Stepper");
+        VELTEREL_TransformManipulator steps = stepper.AddComponent<VELTEREL_TransformManipulator>();
+        stepper.SetActive(false);
+        steps._type = VELTEREL_TransformManipulator.ManipulationType.Move;
+        steps._moveType = VELTEREL_TransformManipulator.MoveType.Step;
+        steps._moveAmt = VELTEREL_TransformManipulator.MoveAmount.Small;
+        stepper.SetActive(true);
+        Assert.True(System.Threading.Tasks.Task.Run(() => Step(10)).Wait(5000), "a step move with no steps holds up the frame");
+        Destroy(obj, stepper);
+    }
+
+    /// <summary>
+    /// Effect sources are tracked even when the pool had none; a list without looping plays once;
+    /// the music volume is a share of the full one; a second list asked for while the first fades
+    /// out replaces it, so nothing plays on once the music stops.
+    /// </summary>
+    [Fact]
+    public void MusicListsAndEffectSourcesStayUnderTheManager()
+    {
+        AudioManager audio = new GameObject("PartsAudio").AddComponent<AudioManager>();
+        Func<string, List<AudioClip>> list = name => new List<AudioClip> { AudioClip.Create(name, 44100, 1, 44100, false) };
+        AudioSource effect = audio.PlayAudioClip(list("Effect")[0]);
+        Assert.Contains(effect, audio.playingSources);
+        audio.SetMusicVolume(0.5f);
+        audio.PlayPlayList(list("Once"), 0.75f, false);
+        Step(2);
+        Assert.True(audio.IsMusicPlaying());
+        audio.SetMusicVolume(0.5f);
+        audio.SetMusicVolume(0.5f);
+        Assert.Equal(0.375f, audio.GetComponents<AudioSource>().Single(s => s.isPlaying && s.clip.name == "Once").volume);
+        Step(150);
+        Assert.False(audio.IsMusicPlaying());
+        audio.PlayPlayList(list("A"));
+        Step(5);
+        audio.PlayPlayList(list("B"));
+        Step(60);
+        Assert.Equal(new[] { "B" }, audio.GetComponents<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name));
+        audio.StopMusic(() => { });
+        Step(150);
+        Assert.DoesNotContain(audio.GetComponents<AudioSource>(), s => s.isPlaying);
+        Destroy(audio.gameObject);
     }
 
     [Fact]
@@ -325,6 +374,9 @@ public class PartsTests
         List<int> list = Enumerable.Range(0, 20).ToList();
         Assert.Same(list, VELTEREL_Utilities.ShuffleList(list));
         Assert.Equal(Enumerable.Range(0, 20), list.OrderBy(i => i));
+        // Unique picks come from minRange on, and asking for more than that holds gives none.
+        Assert.Equal(new[] { 2, 3, 4, 5 }, VELTEREL_Utilities.GetRandomUniqueValues(2, 4, Enumerable.Range(0, 6).ToList()).OrderBy(i => i));
+        Assert.Null(VELTEREL_Utilities.GetRandomUniqueValues(2, 5, Enumerable.Range(0, 6).ToList()));
 
         GameObject block = new GameObject("Block", typeof(RectTransform), typeof(Canvas));
         GameObject child = new GameObject("Child", typeof(RectTransform));

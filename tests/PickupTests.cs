@@ -78,13 +78,16 @@ public class PickupTests
     {
         SaveData airplaneBarE = Host.SaveWithGems(0);
         airplaneBarE.pickupWordsData = new PickupWordsData { currentWordIndex = 15, lastPickedLetterIndex = 6 };
-        Host host = Prepared(airplaneBarE, true).Run("seed,taps=PPPPP", Play.Concat(new[] { "wait 19", "show", "click UI_PickupWordProcessor CollectReward", "wait 1", "show", "wait 1", "show", "wait 8", "show" }).ToArray());
+        Host host = Prepared(airplaneBarE, true).Run("seed,taps=PPPPP", Play.Concat(new[] { "wait 19", "show", "click UI_PickupWordProcessor CollectReward", "wait 1", "show", "wait 1.5", "show",
+            "click UI_PickupWordProcessor WatchAd", "wait 8", "show" }).ToArray());
         string[] shows = host.Shows;
         Assert.Contains("WordText: <color=lime>AIRPLANE</color>", shows[0]);
         Assert.Contains("RewardAmtText: 80", shows[0]);
         Assert.Equal(Gems(shows[0]), Gems(shows[1]));
         Assert.Equal(Gems(shows[0]) + 80, Gems(shows[2]));
         Assert.Contains("RewardText: +80", shows[2]);
+        // The 2x offer, watched, pays the word's reward again.
+        Assert.Equal(Gems(shows[0]) + 160, Gems(shows[3]));
         Assert.Contains("UI_GameOver", shows[3]);
         Assert.Equal(16, host.ReadSave().pickupWordsData.currentWordIndex);
         File.AppendAllText(host.PrefsPath, "LastAlphabetBlkInterval\t30\n");
@@ -120,6 +123,20 @@ public class PickupTests
         save.gameUpgradesData = new GameUpgradesData { BoostLevel = 2 };
         Host host = Prepared(save, false).Run(Play.Concat(new[] { "wait 1", "click UI_MainGame BoostClick", "wait 14", "show" }).ToArray());
         Assert.Matches("CurrScoreText: 20\n", host.Shows.Last());
+    }
+
+    /// <summary>
+    /// A boost asked for past the tenth block, and another after it, each land their blocks on the
+    /// line and slow down at their end.
+    /// </summary>
+    [Fact]
+    public void ALateBoostAndASecondOneLandTheirBlocksAndEnd()
+    {
+        Host host = Prepared(Host.SaveWithGems(40), false).Run("seed,pickupwatch,taps=" + new string('P', 150), Play.Concat(new[] { "wait 22", "click UI_MainGame BoostClick",
+            "wait 10", "click UI_MainGame BoostClick", "wait 10", "show" }).ToArray());
+        Assert.Equal(2, Watched(host, "ramp").Length);
+        Assert.Contains("UI_MainGame", host.LastShow);
+        Assert.DoesNotContain("UI_GameOver", host.LastShow);
     }
 }
 

@@ -157,6 +157,7 @@ public class ProgressTests
         Dictionary<string, GameStat> first = host.ReadSave().GameStats;
         Assert.True(best > 0 && first["STAT_PLAY_COUNT"].Count == 1 && first["STAT_HIGHSCORE"].Count == best);
         Assert.InRange(first["STAT_PLAY_TIME"].Count, 10, 40);
+        Assert.Equal(Gems(over), first["STAT_DIAMONDS_COLLECTED"].Count);
         string[] shows = Play(host, "seed", "wait 3;UI_MainMenu.OpenSettingsMenu;wait 1;show;UI_SettingsMenu.CloseMenu;wait 1;UI_MainMenu.PlayGame;wait 15;show");
         Shown(shows[0], "statValueText: 1");
         Shown(shows[1], "ScoreStatus: YOU SCORED", "BestScoreText: " + best);

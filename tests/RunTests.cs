@@ -118,7 +118,8 @@ public class RunTests
 
     /// <summary>
     /// Stops within 0.1 of the line are perfect; the combo bonus caps at 5 and a miss resets it;
-    /// the speed climbs from 1 to 2.5 over 75 s of play and stays there.
+    /// the speed climbs from 1 to 2.5 over 75 s of play and stays there; the camera keeps its
+    /// distance from the player through the player's start ramp.
     /// </summary>
     [Fact]
     public void PerfectWindowComboCapAndSpeedRamp()
@@ -133,12 +134,15 @@ public class RunTests
         {
             Assert.Equal(Math.Min(2.5f, 1 + i * 0.1f), speeds[i], 0.01f);
         }
+        float[] gaps = Probe(host, "gap");
+        Assert.Equal(gaps[0], gaps[1], 0.1f);
     }
 }
 
 /// <summary>
 /// Hook word "runprobe": prints each score, the end of each run, the demo taps of a closed
-/// tutorial and the speed every 5 s of play.
+/// tutorial, the speed every 5 s of play and the camera's distance from the player 0.6 s and 3 s
+/// into each run.
 /// </summary>
 internal class RunProbe : MonoBehaviour
 {
@@ -175,6 +179,14 @@ internal class RunProbe : MonoBehaviour
         {
             Console.WriteLine("probe speed " + EnvironmentGenerator.Instance.gameSpeed.ToString(CultureInfo.InvariantCulture));
             nextReport += 5f;
+        }
+        foreach (float at in new[] { 0.6f, 3f })
+        {
+            if (played < at && played + Time.deltaTime >= at)
+            {
+                float gap = Camera.main.transform.position.z - GameManager.Instance.LocalPlayer.transform.position.z;
+                Console.WriteLine("probe gap " + gap.ToString(CultureInfo.InvariantCulture));
+            }
         }
         played += Time.deltaTime;
     }
