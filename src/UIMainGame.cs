@@ -211,7 +211,10 @@ public class UIMainGame : MonoBehaviour,IResetToDefaults {
 			cam.targetTexture = null;
 		}
 
-		// UIGameOver later draws the UI camera onto this texture when sharing.
+		// UIGameOver later draws the UI camera onto this texture when sharing. The previous game's
+		// texture is released first.
+		if (VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT != null)
+			VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT.Release ();
 		VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT = rt;
 
 		CG.alpha = 1;
