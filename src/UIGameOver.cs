@@ -42,6 +42,9 @@ public class UIGameOver : MonoBehaviour {
 	{
 		UnityIAPManager.onSuccessfulIAPPurchase -= UnityIAPManager_onSuccessfulIAPPurchase;
 		UIComponentEnterAnimator.enterAnimComplete -= UIComponentEnterAnimator_enterAnimComplete;
+		// The capture shown is made anew each time the screen opens, so it is released when it closes.
+		if (SSImg.texture is RenderTexture)
+			((RenderTexture)SSImg.texture).Release();
 	}
 
 	void UIComponentEnterAnimator_enterAnimComplete (GameObject obj)
@@ -149,9 +152,6 @@ public class UIGameOver : MonoBehaviour {
 	{
 		ShareObject.SetActive (true);
 		//Store the reference of screenshot take and show them on the screen when this object enters screen
-		// The previous game over's capture is released before a new one is made.
-		if (SSImg.texture is RenderTexture)
-			((RenderTexture)SSImg.texture).Release();
 		RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 24);
 
 		foreach (Camera cam in Camera.allCameras) 
