@@ -33,9 +33,6 @@ public class Fragments : MonoBehaviour
 
         for(int i = 0; i < fragments.Length; i++)
         {
-            if(fragments[i] == transform)
-                continue;
-            
             Vector3 randomSpherePos                     = Random.onUnitSphere * 0.25f;
             fragments[i].localPosition                  = randomSpherePos;
         }
