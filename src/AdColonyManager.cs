@@ -142,7 +142,7 @@ public class AdColonyManager : VELTEREL_WB_Singleton<AdColonyManager>, IInitCall
 
 
 
-    private void AdColony_Ads_OnRewardGranted(string zoneid, bool success, string arg3, int arg4)
+    private void AdColony_Ads_OnRewardGranted(string zoneid, bool success, string currencyName, int currencyAmount)
 
     {
 

@@ -439,12 +439,12 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
     void MovePathBlockToPos(GameObject blk, Vector3 localpos)
     {
         float dist = 0f;
-        LeanTweenType letp = LeanTweenType.linear;
+        LeanTweenType easeType = LeanTweenType.linear;
 
         if(blkCounter < 5)
-            letp = LeanTweenType.linear;
+            easeType = LeanTweenType.linear;
         else
-            letp = easeTypesForPathMovement[UnityEngine.Random.Range(0, easeTypesForPathMovement.Count)];
+            easeType = easeTypesForPathMovement[UnityEngine.Random.Range(0, easeTypesForPathMovement.Count)];
 
         if (blkCounter == 1)
         {
@@ -523,7 +523,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
             nextBlockOnTheWay = false;
             currentBlock = null;
             fadeOutOutline = true;
-        }).setEase(letp).uniqueId;
+        }).setEase(easeType).uniqueId;
     }
 
     void MoveBlockTutorial(GameObject blk, Vector3 localpos){
@@ -854,13 +854,13 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
         {
             LeanTween.pause(currentBlock);
             nextBlockOnTheWay = false;
-            bool pf = false;
+            bool isPerfect = false;
             // A stop counts as perfect within 0.1 of world x = 0. The block is then snapped to
             // exactly 0 so it lines up with the path.
             if (Mathf.Abs(currentBlock.transform.position.x) < 0.1f)
             {
                 currentBlock.transform.position = new Vector3(0f, currentBlock.transform.position.y, currentBlock.transform.position.z);
-                pf = true;
+                isPerfect = true;
                 comboCount++;
                 if (comboCount>maxCombo)
                 {
@@ -873,13 +873,13 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
             // currentBlock and nextBlockOnTheWay and fades the outline. The position must
             // therefore be read before this line, while the paused block still holds it.
             LeanTween.cancel(currentBlock, true);
-            if (pf) ShowPerfectFitFeedback();
-            if (!pf)
+            if (isPerfect) ShowPerfectFitFeedback();
+            if (!isPerfect)
             {
                 comboCount = 0;
                 ComboPathsList.Clear();
             }
-            VELTEREL_WB_Singleton<ScoringSystem>.Instance.IncreaseScore(1, pf);
+            VELTEREL_WB_Singleton<ScoringSystem>.Instance.IncreaseScore(1, isPerfect);
         }
     }
     #endregion
@@ -921,8 +921,8 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 
     IEnumerator Tutorial()
     {
-        GameObject blkObj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(GameTags.UI, "UI_Tutorial");
-        UITutorial tutscript = blkObj.GetComponent<UITutorial>();
+        GameObject tutorialObj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(GameTags.UI, "UI_Tutorial");
+        UITutorial tutscript = tutorialObj.GetComponent<UITutorial>();
         tutscript.Inititalize();
 
         while (isTutorialInProgress)

@@ -52,7 +52,7 @@ public class PickupGenerator : MonoBehaviour {
     /// Forgets collected pickups so ReturnPickupsToPool does not return them a second time; Pickup
     /// returns itself after its tween.
     /// </summary>
-    private void Pickup_onPickup(PickupType arg1, int arg2, GameObject pickupObj)
+    private void Pickup_onPickup(PickupType ptype, int amt, GameObject pickupObj)
     {
         if (pickupList.Contains(pickupObj))
         {

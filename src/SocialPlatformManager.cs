@@ -6,7 +6,7 @@ using GooglePlayGames.BasicApi;
 
 public class SocialPlatformManager : VELTEREL_WB_Singleton<SocialPlatformManager> , IInitCallBack
 {
-	private const string hs_lb_is_ios = "velterel_mp_lb_highscore";
+	private const string hs_lb_id_ios = "velterel_mp_lb_highscore";
 	private const string hs_lb_id_android = "YOUR_LEADERBOARD_ID";
 
 	public void Init(Action callBack)
@@ -71,7 +71,7 @@ public class SocialPlatformManager : VELTEREL_WB_Singleton<SocialPlatformManager
 	public void PostHighscore(int score)
 	{
 		// Each platform posts to its own leaderboard id; the result is ignored.
-		Social.ReportScore (score, Application.platform == RuntimePlatform.IPhonePlayer ? hs_lb_is_ios : hs_lb_id_android, (bool isSuccess) => {
+		Social.ReportScore (score, Application.platform == RuntimePlatform.IPhonePlayer ? hs_lb_id_ios : hs_lb_id_android, (bool isSuccess) => {
 		});
 	}
 

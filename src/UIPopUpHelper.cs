@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// choice through a callback.
 /// </summary>
 public class UIPopUpHelper : MonoBehaviour, IResetToDefaults {
-    bool flag;
+    bool isWaitingForAnswer;
     bool isConfirm;
 
     System.Action<bool> confirmCallback;
@@ -59,13 +59,13 @@ public class UIPopUpHelper : MonoBehaviour, IResetToDefaults {
     }
 
     /// <summary>
-    /// flag stays true while waiting for an answer; Confirm or Cancel clears it, then the callback
+    /// isWaitingForAnswer stays true while waiting for an answer; Confirm or Cancel clears it, then the callback
     /// runs and the menu closes.
     /// </summary>
     IEnumerator waitForConfirm() {
-        flag = true;
+        isWaitingForAnswer = true;
 
-        while (flag) {
+        while (isWaitingForAnswer) {
             yield return null;
         }
 
@@ -77,9 +77,9 @@ public class UIPopUpHelper : MonoBehaviour, IResetToDefaults {
 
 
     public void Confirm() {
-        if(flag) {
+        if(isWaitingForAnswer) {
             isConfirm = true;
-            flag = false;
+            isWaitingForAnswer = false;
         }
         else {
             isConfirm = true;
@@ -88,9 +88,9 @@ public class UIPopUpHelper : MonoBehaviour, IResetToDefaults {
     }
 
     public void Cancel() {
-        if (flag) {
+        if (isWaitingForAnswer) {
             isConfirm = false;
-            flag = false;
+            isWaitingForAnswer = false;
         }
         else {
             isConfirm = true;
@@ -115,7 +115,7 @@ public class UIPopUpHelper : MonoBehaviour, IResetToDefaults {
         InfoText.text = string.Empty;
 
         isConfirm = false;
-        flag = false;
+        isWaitingForAnswer = false;
 
         confirmCallback = null;
 

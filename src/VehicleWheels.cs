@@ -15,7 +15,7 @@ public class VehicleWheels : MonoBehaviour, IResetToDefaults
 
     public int dir = 1;
 
-    private float eopMult = 1f;
+    private float extraOperationMult = 1f;
 
 
     void Awake()
@@ -54,11 +54,11 @@ public class VehicleWheels : MonoBehaviour, IResetToDefaults
         {
             // The wheels freeze while the tutorial is showing. This is also needed because
             // Time.deltaTime is already 0 while timeScale is 0.
-            eopMult = 0f;
+            extraOperationMult = 0f;
         }
         else
         {
-            eopMult = 1f;
+            extraOperationMult = 1f;
         }
     }
 
@@ -94,7 +94,7 @@ public class VehicleWheels : MonoBehaviour, IResetToDefaults
 
         // This spins at 800 degrees per second about local X, scaled by game speed. dir sets the
         // direction of the spin.
-        transform.Rotate(dir * 800 * Time.deltaTime * VELTEREL_WB_Singleton<EnvironmentGenerator>.Instance.gameSpeed * eopMult, 0, 0);
+        transform.Rotate(dir * 800 * Time.deltaTime * VELTEREL_WB_Singleton<EnvironmentGenerator>.Instance.gameSpeed * extraOperationMult, 0, 0);
 
     }
 
@@ -105,7 +105,7 @@ public class VehicleWheels : MonoBehaviour, IResetToDefaults
     {
 
         canRotate = false;
-        eopMult = 1f;
+        extraOperationMult = 1f;
 
     }
 
