@@ -172,7 +172,7 @@ public class CameraFollow : MonoBehaviour
             else
             {
                 // Matches the player's step, its start ramp included.
-                transform.position                      += new Vector3(0, 0, 1) * envGen.gameSpeed * Time.deltaTime * extraOperationMult * target.GetComponent<PlayerController>().SpeedMult;
+                transform.position                      += Vector3.forward * envGen.gameSpeed * Time.deltaTime * extraOperationMult * target.GetComponent<PlayerController>().SpeedMult;
             }
         }
 	}

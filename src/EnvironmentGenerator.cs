@@ -84,7 +84,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
     //path width
     const int widthChangeEveryBlkCount = 15;
     int lastWidthChangeBlkCounter;
-    float currentBlockWidth = 1.5f;
+    float currentBlockWidth = defaultBlockWidth;
     const float defaultBlockWidth = 1.5f;
     //tween
     int currentBlkTweenID = -24;
@@ -128,7 +128,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
         UITutorial.onTutorialStatus += UITutorial_onTutorialStatus;
 
         //read alphabet stats
-        nextAlphabetBlkCount = UnityEngine.Random.Range(25 - 3, 25 + 4);
+        nextAlphabetBlkCount = UnityEngine.Random.Range(averageAlphabetBlockInterval - 3, averageAlphabetBlockInterval + 4);
         // The interval carries over between sessions and is saved in EndGame.
         lastAlphabetShownBlkInterval = PlayerPrefs.GetInt("LastAlphabetBlkInterval", 0);
         // One line is drawn and destroyed once here so Vectrosity is set up before the first real
@@ -308,7 +308,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
         {
             // Boost lasts 10 blocks plus the extra from EnableBoost, counted from boostStartBlk.
             // For example, a start of 20 with an extra of 3 gives a total of 33.
-            float totalBoostBlkCount = boostStartBlk + 10 + boostExtra;
+            float totalBoostBlkCount = boostStartBlk + GameManager.BoostDefBlks + boostExtra;
             // The speed ramp-down starts one block before the last boost block, at block 32 in the
             // example above. The isBoostModeEnding guard makes EndBoost run only once per boost.
             if (blkCounter == totalBoostBlkCount - 1)
@@ -346,7 +346,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 
                 if (spawnAlphabetBlock)
                 {
-                    nextAlphabetBlkCount = UnityEngine.Random.Range(25 - 3, 25 + 4);
+                    nextAlphabetBlkCount = UnityEngine.Random.Range(averageAlphabetBlockInterval - 3, averageAlphabetBlockInterval + 4);
                 }
             }
 
@@ -373,7 +373,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
             // This marks the last boost block, block 33 in the example. From here on
             // MovePathBlockToPos gives blocks their normal overshoot again, even while isBoostMode
             // is still true during the ramp-down.
-            if (blkCounter == (boostStartBlk + 10 + boostExtra))
+            if (blkCounter == (boostStartBlk + GameManager.BoostDefBlks + boostExtra))
             {
                 finalBoostBlkGenerated = true;
             }
@@ -528,7 +528,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 
     void MoveBlockTutorial(GameObject blk, Vector3 localpos){
         blk.transform.localPosition = new Vector3 (localpos.x - 3f, localpos.y, localpos.z);
-        LeanTween.moveLocalX (blk, localpos.x, 1f).setEase (LeanTweenType.linear);
+        LeanTween.moveLocalX (blk, localpos.x, tutorialMovesSpeed).setEase (LeanTweenType.linear);
     }
 
     void CheckForLoadingNextBlock()

@@ -36,8 +36,8 @@ public class ScoringSystem : VELTEREL_WB_Singleton<ScoringSystem> , IInitCallBac
 		if (isPerfect) {
 			combo++;
 
-			if (combo > 5)
-				combo = 5;
+			if (combo > EnvironmentGenerator.maxCombo)
+				combo = EnvironmentGenerator.maxCombo;
 			
 			sessionScore += amt + combo;
 

@@ -38,8 +38,7 @@ public class UIBoostMenu : MonoBehaviour {
 
 		GameUpgradesData initialData= VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameUpgradesData();
 
-		// Level 4 is treated as the maximum here and in Upgrade; both checks must change together.
-		if(initialData.BoostLevel == 4)
+		if(initialData.BoostLevel == GameManager.BoostMaxLevel)
 		{
 			UpgradeObj.SetActive(false);
 			CostObj.SetActive(false);
@@ -67,7 +66,7 @@ public class UIBoostMenu : MonoBehaviour {
 	{
 		GameUpgradesData initialData= VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameUpgradesData();
 		// Upgrade ends with a UI refresh whether or not anything was bought.
-		if(initialData.BoostLevel <4)
+		if(initialData.BoostLevel <GameManager.BoostMaxLevel)
 		{
 			if(VELTEREL_WB_Singleton<GameManager>.Instance.GetGemsBalance() >= VELTEREL_WB_Singleton<GameManager>.Instance.GetNextBoostUpgradeCost())
 			{

@@ -123,8 +123,8 @@ public class UIMainGame : MonoBehaviour,IResetToDefaults {
 		ScoreText.text = "0";
 
 		BoostObj.SetActive (true);
-		// 20 is the boost cost, the same threshold that BoostClick checks.
-		BoostCostText.text = (20).ToString();
+		// The boost cost, the same threshold that BoostClick checks.
+		BoostCostText.text = GameManager.BoostCost.ToString();
 		BoostStatusText.text = string.Empty;
 
 		FXPanel.enabled = false;
@@ -148,7 +148,7 @@ public class UIMainGame : MonoBehaviour,IResetToDefaults {
 		// afford the boost or not.
 		VELTEREL_WB_Singleton<GameManager>.Instance.BoostClicked();
 
-		if(VELTEREL_WB_Singleton<GameManager>.Instance.GetGemsBalance() >= 20)
+		if(VELTEREL_WB_Singleton<GameManager>.Instance.GetGemsBalance() >= GameManager.BoostCost)
 		{
 			VELTEREL_WB_Singleton<GameManager>.Instance.EnableBoost ();
 			SetBoostStatusText (boostStatusTexts [Random.Range (0, boostStatusTexts.Count)]);

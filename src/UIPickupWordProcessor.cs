@@ -52,7 +52,7 @@ public class UIPickupWordProcessor : MonoBehaviour {
         currPickupWord = VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrentPickupWord();
         // The reward is 10 gems per letter; a five-letter word pays 50. CollectReward pays the
         // same formula.
-        RewardAmtText.text = (currPickupWord.Length * 10).ToString();
+        RewardAmtText.text = (currPickupWord.Length * GameManager.PickupLetterValue).ToString();
         WordText.text = currPickupWord;
 
         // Initialize must run first because ProcessWord reads pwd and currPickupWord.
@@ -157,7 +157,7 @@ public class UIPickupWordProcessor : MonoBehaviour {
             pwd.lastPickedLetterIndex = -1;
             VELTEREL_WB_Singleton<GameDataManager>.Instance.SetPickUpWordsData(pwd);
 
-            int GemsRewardAmt = currPickupWord.Length * 10;
+            int GemsRewardAmt = currPickupWord.Length * GameManager.PickupLetterValue;
 
             GemsFragmentsScript.gameObject.SetActive(true);
             // After the gem fragments finish, closes directly unless a rewarded video is

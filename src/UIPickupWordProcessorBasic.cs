@@ -25,7 +25,7 @@ public class UIPickupWordProcessorBasic : MonoBehaviour {
 
         // Reward text and fill image are optional; prefabs may leave them unset.
         if (RewardAmtText != null) {
-            RewardAmtText.text = (currPickupWord.Length * 10).ToString();
+            RewardAmtText.text = (currPickupWord.Length * GameManager.PickupLetterValue).ToString();
         }
 
         if (RewardFillImage != null) {
