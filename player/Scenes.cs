@@ -88,8 +88,7 @@ public static class Scenes
         game.bgMusic = music;
 
         GameObject canvas = new GameObject("SplashCanvas", typeof(RectTransform), typeof(Canvas));
-        UISplashScreen splash = canvas.AddComponent<UISplashScreen>();
-        splash.SingletonsParent = parent;
+        canvas.AddComponent<UISplashScreen>().SingletonsParent = parent;
         Fill(canvas);
     }
 

@@ -167,11 +167,7 @@ public class AdColonyManager : VELTEREL_WB_Singleton<AdColonyManager>, IInitCall
 
         };
 
-        var _zones = new string[] { RVZoneIDAndroid };
-
-
-
-        AdColony.Ads.Configure("YOUR_ADCOLONY_APP_ID", appOptions, _zones);
+        AdColony.Ads.Configure("YOUR_ADCOLONY_APP_ID", appOptions, new string[] { RVZoneIDAndroid });
 
     }
 

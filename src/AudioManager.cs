@@ -531,8 +531,7 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
     {
         for (int i = 0; i < InitialPoolSize; i++)
         {
-            AudioSource s = gameObject.AddComponent<AudioSource>();
-            audioSourcePool.Add(s);
+            audioSourcePool.Add(gameObject.AddComponent<AudioSource>());
         }
     } 
 

@@ -153,9 +153,7 @@ public class EnvironmentBlock : MonoBehaviour, IResetToDefaults
                 LeanTween.value(gameObject, 1f, 0f, time)
                     .setOnUpdate((float val) =>
                     {
-                        float alpha = mat.GetFloat("_Alpha");
-                        alpha = val;
-                        mat.SetFloat("_Alpha", alpha);
+                        mat.SetFloat("_Alpha", val);
                     }).setOnComplete(()=>
                     {
                         mat.SetFloat("_Alpha", 0);
@@ -228,16 +226,14 @@ public class EnvironmentBlock : MonoBehaviour, IResetToDefaults
                 LeanTween.value(this.gameObject, 0f, 1f, 0.25f)
                     .setOnUpdate((float val) => 
                 {
-                    Color startCol = Color.Lerp(defCol, col, val);
-                    mat.SetColor("_LightTint", startCol);
+                    mat.SetColor("_LightTint", Color.Lerp(defCol, col, val));
                 })
                     .setOnComplete(() =>
                 {
                     LeanTween.value(this.gameObject, 0f, 1f, 0.25f)
                     .setOnUpdate((float val) =>
                     {
-                        Color startCol = Color.Lerp(col, defCol, val);
-                        mat.SetColor("_LightTint", startCol);
+                        mat.SetColor("_LightTint", Color.Lerp(col, defCol, val));
                     });
                 });
             }

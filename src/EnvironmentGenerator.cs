@@ -866,8 +866,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
                 {
                     comboCount = maxCombo;
                 }
-                EnvironmentBlock script = envBlkScriptCache;
-                ComboPathsList.Add(script);
+                ComboPathsList.Add(envBlkScriptCache);
             }
             // Cancelling with callOnComplete true runs the tween's completion. That clears
             // currentBlock and nextBlockOnTheWay and fades the outline. The position must

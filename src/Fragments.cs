@@ -33,8 +33,7 @@ public class Fragments : MonoBehaviour
 
         for(int i = 0; i < fragments.Length; i++)
         {
-            Vector3 randomSpherePos                     = Random.onUnitSphere * 0.25f;
-            fragments[i].localPosition                  = randomSpherePos;
+            fragments[i].localPosition                  = Random.onUnitSphere * 0.25f;
         }
     }
     /// <summary>

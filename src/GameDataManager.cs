@@ -349,14 +349,12 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
 
     private void AddNewVirtualItemEntry(string id, int balance)
     {
-        VirtualItemsData vData = new VirtualItemsData(id, balance);
-        virtualItemsDataList.Add(vData);
+        virtualItemsDataList.Add(new VirtualItemsData(id, balance));
     }
 
     void AddNewCurrencyEntry(string id, int balance)
     {
-        CurrencyData cData = new CurrencyData(id, balance);
-        currencyDataList.Add(cData);
+        currencyDataList.Add(new CurrencyData(id, balance));
     }
 
     public Dictionary<string, GameStat> GetGameStats()
@@ -364,8 +362,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
         if (gameStats != null)
         {
             // Returns a shallow copy: the dictionary is new but the GameStat objects are shared.
-            Dictionary<string, GameStat> stats = new Dictionary<string, GameStat>(gameStats);
-            return stats;
+            return new Dictionary<string, GameStat>(gameStats);
         }
         return null;
     }
@@ -374,8 +371,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
     {
         if (gameStats != null)
         {
-            List<GameStat> stats = new List<GameStat>(gameStats.Values);
-            return stats;
+            return new List<GameStat>(gameStats.Values);
         }
         Debug.Log("Stats null?");
         return null;
@@ -484,9 +480,8 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
 
     public void SetHighscore(int hs)
     {
-        int curHS = GetHighscore();
         // Only a strictly higher score is stored and saved.
-        if (hs > curHS)
+        if (hs > GetHighscore())
         {
             highscore = hs;
             Save();

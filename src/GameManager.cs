@@ -590,8 +590,7 @@ public bool isTempTutorialLoad=false; //This means we're loading a level to show
 	public int GetNextBoostUpgradeCost(){
 		GameUpgradesData gud= VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameUpgradesData(); //Get game upgrades data
 		// Cost is 200 times 2 to the power of the level: 200, 400, 800, 1600 for levels 0 to 3.
-		int val = (int)Mathf.Pow(2,gud.BoostLevel)*BoostBaseUpgradeCost;
-		return val;
+		return (int)Mathf.Pow(2,gud.BoostLevel)*BoostBaseUpgradeCost;
 	}
 	#endregion BoostFunctions
 
@@ -724,8 +723,7 @@ public bool isTempTutorialLoad=false; //This means we're loading a level to show
 		GameUpgradesData gud = VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameUpgradesData();
 		// Level 0 gives 5 per hour. From level 1 on, the base is replaced, not added to: level 1
 		// gives 20 and level 2 gives 40.
-		int val=OfflineGemsBaseValue+OfflineGemsIncreaseInLevel*gud.GemsPerHourLevel-(gud.GemsPerHourLevel==0?0:OfflineGemsBaseValue);
-		return val;
+		return OfflineGemsBaseValue+OfflineGemsIncreaseInLevel*gud.GemsPerHourLevel-(gud.GemsPerHourLevel==0?0:OfflineGemsBaseValue);
 	}
 
 	/// <summary>
@@ -746,8 +744,7 @@ public bool isTempTutorialLoad=false; //This means we're loading a level to show
 	public int GetNextGemsPerHourUpgradeCost(){
 		GameUpgradesData gud = VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameUpgradesData();
 		// Doubles per level: 200, 400, 800 and so on.
-		int val = (int)Mathf.Pow(2,gud.GemsPerHourLevel)*OfflineGemsBaseCost;
-		return val;
+		return (int)Mathf.Pow(2,gud.GemsPerHourLevel)*OfflineGemsBaseCost;
 	}
 
 	private void ProcessOfflineGems(){

@@ -68,7 +68,6 @@ public class UICurrencyReader : MonoBehaviour {
 	void SetAmount(float value)
 	{
 		// Tween values are fractional, so they are floored to show whole numbers only.
-		var displayVal = Mathf.FloorToInt (value);
-		Amount.text = displayVal.ToString();
+		Amount.text = Mathf.FloorToInt (value).ToString();
 	}
 }

@@ -26,8 +26,7 @@ public class UIObjectivesOpener : MonoBehaviour {
     }
 
     void CheckForUpdate() {
-        var apply = VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.IsRewardAvaialable();
-        if (apply) {
+        if (VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.IsRewardAvaialable()) {
             Indicator.SetActive(true);
         } else {
             Indicator.SetActive(false);

@@ -28,8 +28,6 @@ public class UIOfflineGemsMenu : MonoBehaviour {
         UpgradeNextGPH.text = VELTEREL_WB_Singleton<GameManager>.Instance.GetNextOfflineGemsPerHour().ToString();
         UpgradeCostText.text = VELTEREL_WB_Singleton<GameManager>.Instance.GetNextGemsPerHourUpgradeCost().ToString();
 
-        var savedData = VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameUpgradesData();
-
         // After a 0.5 s delay, grows the current rate to 1.2x and back, 0.5 s each way; the
         // indicator fades in and out on the same timing.
         LeanTween.scale(CurrentGemsPerHourText.gameObject, new Vector3(1.2f, 1.2f, 1.2f), 0.5f).setOnComplete(() => {

@@ -140,8 +140,7 @@ public class UIPickupWordProcessor : MonoBehaviour {
             return currPickupWord;
         }
 
-        string finalStr = "<color=lime>" + currPickupWord.Substring(0, lettersPicked) + "</color>" + currPickupWord.Substring(lettersPicked, currPickupWord.Length - (lettersPicked));
-        return finalStr;
+        return "<color=lime>" + currPickupWord.Substring(0, lettersPicked) + "</color>" + currPickupWord.Substring(lettersPicked, currPickupWord.Length - (lettersPicked));
     }
 
     public void CollectReward() {

@@ -38,7 +38,6 @@ public class UIPickupWordProcessorBasic : MonoBehaviour {
             return currPickupWord;
         }
 
-        string finalStr = "<color=lime>" + currPickupWord.Substring(0, lettersPicked) + "</color>" + currPickupWord.Substring(lettersPicked, currPickupWord.Length - (lettersPicked));
-        return finalStr;
+        return "<color=lime>" + currPickupWord.Substring(0, lettersPicked) + "</color>" + currPickupWord.Substring(lettersPicked, currPickupWord.Length - (lettersPicked));
     }
 }

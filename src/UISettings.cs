@@ -113,8 +113,7 @@ public class UISettings : MonoBehaviour {
         PlayerPrefs.SetFloat("ControlSensitivity", SensitivitySlider.value);
 
         // Bools are stored as ints 1/0, matching the reads in InitInvertToggle and InitSound.
-        int muteTog = (muteToggle.isOn) ? 1 : 0;
-        PlayerPrefs.SetInt("MuteToggle", muteTog);
+        PlayerPrefs.SetInt("MuteToggle", (muteToggle.isOn) ? 1 : 0);
         PlayerPrefs.SetInt("InvertY", (invertYToggle.isOn)?1:0);
 
         PlayerPrefs.Save();

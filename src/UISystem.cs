@@ -197,8 +197,7 @@ public class UISystem : VELTEREL_WB_Singleton<UISystem>, IInitCallBack
     {
         if (notificationQ.Count > 0)
         {
-            var action = notificationQ.Peek().action;
-            action();
+            notificationQ.Peek().action();
         }
     }
 

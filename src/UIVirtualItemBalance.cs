@@ -46,7 +46,6 @@ public class UIVirtualItemBalance : MonoBehaviour
     /// </summary>
     private void RefreshBalance()
     {
-        int val = VirtualStorage.GetItemBalance(VirtualAssets.GetVIDString(VirtualItemID));
-        BalanceText.text = val.ToString();
+        BalanceText.text = VirtualStorage.GetItemBalance(VirtualAssets.GetVIDString(VirtualItemID)).ToString();
     }
 }

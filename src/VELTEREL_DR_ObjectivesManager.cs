@@ -82,8 +82,7 @@ public class VELTEREL_DR_ObjectivesManager : VELTEREL_WB_Singleton<VELTEREL_DR_O
 	/// </summary>
 	void CreateObjective(string id, string assStatid, VELTEREL_DR_ObjectiveType objtype, List<VELTEREL_DR_ObjectiveTarget> targets,bool isCumulative=false,bool isDirectRead=false)
 	{
-		VELTEREL_DR_Objective ob = new VELTEREL_DR_Objective (id,assStatid, objtype, targets,isCumulative,isDirectRead);
-		objectivesDict.Add (id, ob);
+		objectivesDict.Add (id, new VELTEREL_DR_Objective (id,assStatid, objtype, targets,isCumulative,isDirectRead));
 	}
 
 	/// <summary>

@@ -164,8 +164,7 @@ public class VELTEREL_Utilities
             yRatio = scaler.referenceResolution.y / Screen.height;
         }
 
-        Vector2 newPos = new Vector2(pos.x * xRatio, pos.y * yRatio);
-        return newPos;
+        return new Vector2(pos.x * xRatio, pos.y * yRatio);
     }
 
 
@@ -232,25 +231,21 @@ public class VELTEREL_Utilities
         // The default UTF8Encoding writes no byte order mark, and on decoding it replaces invalid
         // bytes with U+FFFD instead of throwing.
         System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-        Byte[] encodedBytes = encoding.GetBytes(str);
-        return encodedBytes;
+        return encoding.GetBytes(str);
     }
 
     public static string ConvertToStringUTF8(byte[] bytes) {
         System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-        string str = encoding.GetString(bytes);
-        return str;
+        return encoding.GetString(bytes);
     }
 
     public static string ConvertToStringBase64(byte[] bytes) {
-        string str = Convert.ToBase64String(bytes);
-        return str;
+        return Convert.ToBase64String(bytes);
     }
 
     public static byte[] ConvertToBytesBase64(string str) {
         // Throws FormatException when str is not valid Base64.
-        byte[] bytes = Convert.FromBase64String(str);
-        return bytes;
+        return Convert.FromBase64String(str);
     }
 
     public static Vector3 LerpWithoutClamp(Vector3 A, Vector3 B, float t) {
@@ -278,11 +273,10 @@ public class VELTEREL_Utilities
     public static string GetSecondsInTimeFormat(double seconds) {
         TimeSpan t = TimeSpan.FromSeconds(seconds);
         // Hours are dropped; for example, 3725.5 s gives "02:05:500".
-        string str = string.Format("{0:D2}:{1:D2}:{2:D3}",
+        return string.Format("{0:D2}:{1:D2}:{2:D3}",
                     t.Minutes,
                     t.Seconds, 
                     t.Milliseconds);
-        return str;
     }
 
     public static void SetParentForUIElement(GameObject parent, GameObject uielement) {
@@ -328,8 +322,7 @@ public class VELTEREL_Utilities
 
     public static string colorToHex(Color32 color) {
         // Uppercase RRGGBB; alpha is dropped.
-        string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
     
     public static Color hexToColor(string hex) {
@@ -350,8 +343,7 @@ public class VELTEREL_Utilities
 
     public static float GetLinearlyInterpolatedYForX(float x, float x1, float y1, float x2, float y2) {
         // The line through (x1,y1) and (x2,y2) is not clamped, and x1 equal to x2 divides by zero.
-        float y = y1 + (x - x1) * ((y2 - y1) / (x2 - x1));
-        return y;
+        return y1 + (x - x1) * ((y2 - y1) / (x2 - x1));
     }
 }
 
