@@ -137,7 +137,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
                 // saves the current in-memory data in its place.
                 try
                 {
-                    // Create BJsonReader to Convert BSON to Object Type.
+                    // Create BsonReader to Convert BSON to Object Type.
                     using (BsonReader reader = new BsonReader(sr.BaseStream) { CloseInput = false })
                     {
                         JsonSerializer serializer = new JsonSerializer();
